@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ChunkSystem;
 using Utilities.Profile;
 using UnityEngine;
 using Random = UnityEngine.Random;

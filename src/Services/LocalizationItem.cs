@@ -1,5 +1,5 @@
 using System.Globalization;
-using Biird;
+using Zenvetor;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,13 +14,13 @@ namespace Services
         private void Awake()
         {
             var text = GetComponent<Text>();
-            text.font = BiirdClient.GetBiird().GetFont();
+            text.font = ZenvetorClient.GetZenvetor().GetFont();
             // These languages shrink text to fit, by at most 7 points: size 30 allows 23 to 30.
-            if (BiirdClient.SelectedLanguage == "ko" ||
-                BiirdClient.SelectedLanguage == "ja" ||
-                BiirdClient.SelectedLanguage == "zh-tw" ||
-                BiirdClient.SelectedLanguage == "zh-cn" ||
-                BiirdClient.SelectedLanguage == "th")
+            if (ZenvetorClient.SelectedLanguage == "ko" ||
+                ZenvetorClient.SelectedLanguage == "ja" ||
+                ZenvetorClient.SelectedLanguage == "zh-tw" ||
+                ZenvetorClient.SelectedLanguage == "zh-cn" ||
+                ZenvetorClient.SelectedLanguage == "th")
             {
                 text.resizeTextForBestFit = true;
                 text.resizeTextMaxSize = text.fontSize;
@@ -29,18 +29,18 @@ namespace Services
             // UseUpperCase takes precedence over FirstUpperCase.
             if (UseUpperCase)
             {
-                var currentText = BiirdClient.GetBiird().GetText(Key);
+                var currentText = ZenvetorClient.GetZenvetor().GetText(Key);
                 text.text = currentText.ToUpper(CultureInfo.CurrentCulture);
                 return;
             }
             if (FirstUpperCase)
             {
-                var currentText = BiirdClient.GetBiird().GetText(Key);
+                var currentText = ZenvetorClient.GetZenvetor().GetText(Key);
                 // Only the first character is capitalized. This needs a non-empty localized text.
                 text.text = char.ToUpper(currentText[0]) + currentText.Substring(1);
                 return;
             }
-            text.text = BiirdClient.GetBiird().GetText(Key);
+            text.text = ZenvetorClient.GetZenvetor().GetText(Key);
         }
     }
 }

@@ -1,4 +1,4 @@
-using Biird;
+using Zenvetor;
 using Services.Firebase;
 using Services.Utilities;
 using UnityEngine;

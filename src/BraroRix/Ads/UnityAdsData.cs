@@ -1,4 +1,3 @@
-using BraroRix.Sounds;
 using System;
 using UnityEngine;
 using UnityEngine.Advertisements;

@@ -1,6 +1,5 @@
 using BraroRix.Utilities;
 using UnityEngine;
-using UnityEngine.Serialization;
  
   namespace Game.Car
  {

@@ -60,6 +60,9 @@ namespace Services.Firebase
                     }
                     _usersReference.Child(userId).Child("Cars").UpdateChildrenAsync(childUpdates);
                     break;
+                case PlayerFields.Token:
+                    _usersReference.Child(userId).Child("Token").SetValueAsync(value);
+                    break;
             }
 
             // LastSaveTime is written as a separate call, and only when a time is given.

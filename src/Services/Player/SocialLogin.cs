@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.SocialPlatforms.Impl;
 using Services.Firebase;
-using UnityEngine.SocialPlatforms.GameCenter;
 using Utilities.Profile;
 
 namespace Services.Player

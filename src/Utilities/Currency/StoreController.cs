@@ -6,7 +6,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities.Achievements;
-using Utilities.Audio;
 using Utilities.Profile;
 using Analytics = UnityEngine.Analytics;
 using ValueType = Utilities.Achievements.ValueType;

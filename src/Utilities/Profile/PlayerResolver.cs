@@ -131,8 +131,8 @@ namespace Utilities.Profile
                     }
                     else
                     {
-                        // If there is a local copy but no cloud copy, case 2 follows, but it
-                        // deserializes the missing cloud snapshot and never reads the local copy.
+                        // If there is a local copy but no cloud copy, case 2 follows and it
+                        // reads the local copy.
                         _onlineCaseCode = 2;
                     }
                 }
@@ -183,7 +183,7 @@ namespace Utilities.Profile
                     break;
                 
                 case 2:
-                    PlayerProfile.Player = JsonUtility.FromJson<PlayerData>(_downloadedPlayerDataSnapshot?.GetRawJsonValue());
+                    PlayerProfile.Player = JsonUtility.FromJson<PlayerData>(_downloadedPlayerDataSnapshot?.Value != null ? _downloadedPlayerDataSnapshot.GetRawJsonValue() : PlayerPrefs.GetString("PlayerData"));
                     PlayerProfile.Player.Resolve();
                     PlayerPrefs.SetString("PlayerData", JsonUtility.ToJson(PlayerProfile.Player));
                     

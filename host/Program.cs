@@ -1,0 +1,189 @@
+// The start: registers the three scenes, loads Boot, runs frames and plays the typed commands (see README).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using CoreInput;
+using Firebase.Messaging;
+using Unity.Entities;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+    private static readonly HashSet<Transform> SeenChunks = new HashSet<Transform>();
+    private static Transform _chunkParent;
+
+    public static int Main(string[] args)
+    {
+        SceneManager.RegisterScene("Boot", 0, BootScene.Build);
+        SceneManager.RegisterScene("Menu", 1, MenuScene.Build);
+        SceneManager.RegisterScene("Game", 2, GameScene.Build);
+        SceneManager.LoadScene(0);
+        // The boot ends in the menu; a decision popup or a sign-in wait may still need commands.
+        for (var frame = 0; frame < 30 * 60 && SceneManager.GetActiveScene().name != "Menu"; frame++)
+            Frame();
+        Screen();
+
+        var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            if (line == "quit") break;
+            Run(line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries));
+            Screen();
+        }
+        Engine.Shutdown();
+        return 0;
+    }
+
+    private static void Run(string[] cmd)
+    {
+        var arg = cmd.Length > 1 ? cmd[1].Trim() : "";
+        switch (cmd[0])
+        {
+            case "wait":
+                float seconds;
+                if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) || seconds < 0)
+                {
+                    Error("wait needs seconds");
+                    return;
+                }
+                Frames((int)Math.Ceiling(seconds * 60));
+                return;
+            case "click":
+                var button = Active<Button>(arg);
+                if (button == null || !button.interactable)
+                {
+                    Error("no active interactable button " + arg);
+                    return;
+                }
+                Guard(() => button.onClick.Invoke());
+                Frames(1);
+                return;
+            case "toggle":
+                var toggle = Active<Toggle>(arg);
+                if (toggle == null || !toggle.interactable)
+                {
+                    Error("no active interactable toggle " + arg);
+                    return;
+                }
+                Guard(() => toggle.isOn = !toggle.isOn);
+                Frames(1);
+                return;
+            case "swipe":
+                if (arg != "left" && arg != "right")
+                {
+                    Error("swipe left or swipe right");
+                    return;
+                }
+                Swipe(arg == "left" ? -1 : 1);
+                return;
+            case "key":
+                KeyCode key;
+                if (!Enum.TryParse(arg, true, out key))
+                {
+                    Error("unknown key " + arg);
+                    return;
+                }
+                Input.PressKey(key);
+                Frames(1);
+                return;
+            case "push":
+                FirebaseMessaging.DeliverMessage(new Dictionary<string, string> { { "reward", "coins" } });
+                Frames(1);
+                return;
+            case "screen":
+                return;
+            default:
+                Error("unknown command " + cmd[0]);
+                return;
+        }
+    }
+
+    /// <summary>A finger puts down mid-screen and slides 300 px sideways over three frames.</summary>
+    private static void Swipe(int direction)
+    {
+        var start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        var phases = new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended };
+        for (var i = 0; i < phases.Length; i++)
+        {
+            var position = start + new Vector2(direction * 150f * i, 0);
+            Input.QueueTouches(new Touch { fingerId = 0, phase = phases[i], position = position, deltaPosition = new Vector2(i == 0 ? 0 : direction * 150f, 0) });
+        }
+        Frames(phases.Length + 1);
+    }
+
+    private static void Frames(int count)
+    {
+        for (var i = 0; i < count; i++) Frame();
+    }
+
+    /// <summary>One engine frame, then note the chunks that are on the road now.</summary>
+    private static void Frame()
+    {
+        Engine.Step();
+        if (GameScene.ChunkParent != _chunkParent)
+        {
+            _chunkParent = GameScene.ChunkParent;
+            SeenChunks.Clear();
+        }
+        if (_chunkParent == null) return;
+        foreach (Transform child in _chunkParent)
+            if (child.GetComponent<GameObjectEntity>() != null) SeenChunks.Add(child);
+    }
+
+    private static void Guard(Action action)
+    {
+        try { action(); }
+        catch (Exception e) { Debug.LogException(e); }
+    }
+
+    private static void Error(string message) => Console.WriteLine("error: " + message);
+
+    /// <summary>The component T on an object named <paramref name="name"/> that is active in the hierarchy.</summary>
+    private static T Active<T>(string name) where T : Component
+    {
+        return All().Where(go => go.name == name && go.activeInHierarchy).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+    }
+
+    /// <summary>Every live object under the host's roots, parents before children.</summary>
+    private static IEnumerable<GameObject> All()
+    {
+        var stack = new Stack<Transform>();
+        foreach (var root in Ui.Roots.Where(r => r != null).Reverse()) stack.Push(root.transform);
+        while (stack.Count > 0)
+        {
+            var t = stack.Pop();
+            yield return t.gameObject;
+            for (var i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
+        }
+    }
+
+    private static void Screen()
+    {
+        var scene = SceneManager.GetActiveScene().name;
+        Console.WriteLine("== screen");
+        Console.WriteLine("scene: " + scene);
+        foreach (var go in All().Where(g => g.activeInHierarchy))
+        {
+            var text = go.GetComponent<Text>();
+            if (text != null && !string.IsNullOrEmpty(text.text))
+                Console.WriteLine("text " + go.name + ": " + text.text.Replace("\n", " "));
+        }
+        foreach (var popup in Ui.Popups.Where(p => p != null && p.activeInHierarchy))
+            Console.WriteLine("popup: " + popup.name);
+        if (scene == "Game")
+        {
+            var player = UnityEngine.Object.FindObjectOfType<PlayerController>();
+            if (player != null) Console.WriteLine("car lane: " + player.Position);
+            Console.WriteLine("chunks: " + SeenChunks.Count(t => t == null));
+        }
+        Console.WriteLine("==");
+    }
+}

@@ -1,0 +1,5 @@
+public enum CanvasScale
+{
+    Original,
+    Extended
+}

@@ -1,0 +1,11 @@
+namespace CoreInput
+{
+    public enum SwipeDirection
+    {
+        None,
+        Left,
+        Right,
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,8 @@
+public enum ObjectType
+{
+    None,
+    Obstacle,
+    Coins,
+    PowerUp,
+    MovedObstacle
+}

@@ -1,0 +1,5 @@
+public enum PriceType
+{
+    Coins = 0,
+    Ads = 1
+}

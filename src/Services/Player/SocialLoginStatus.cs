@@ -1,0 +1,10 @@
+namespace Services.Player
+{
+    public enum SocialLoginStatus
+    {
+        Uninitialized,
+        Authenticating,
+        Success,
+        Fail
+    }
+}

@@ -1,0 +1,123 @@
+// Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON). The account and its friends come
+// from the "facebook" entry of device.json; with no account there, or no network, login fails. Graph
+// requests answer /me/friends from the account's friends and /me/picture with a blank texture named
+// after the user. Callbacks are invoked at once. Nothing is kept on disk: a new process starts logged out.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod { GET, POST, DELETE }
+
+    public interface IResult
+    {
+        string Error { get; }
+        bool Cancelled { get; }
+        string RawResult { get; }
+    }
+
+    public interface ILoginResult : IResult
+    {
+        AccessToken AccessToken { get; }
+    }
+
+    public interface IGraphResult : IResult
+    {
+        Texture2D Texture { get; }
+    }
+
+    internal class Result : ILoginResult, IGraphResult
+    {
+        public string Error { get; set; }
+        public bool Cancelled { get; set; }
+        public string RawResult { get; set; }
+        public AccessToken AccessToken { get; set; }
+        public Texture2D Texture { get; set; }
+    }
+
+    public class AccessToken
+    {
+        public AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
+
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; }
+        public string UserId { get; }
+    }
+
+    public static class FB
+    {
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+        public static void Init(InitDelegate onInitComplete)
+        {
+            IsInitialized = true;
+            onInitComplete?.Invoke();
+        }
+
+        /// <summary>Reports the app launch to Facebook's analytics: nothing to record here.</summary>
+        public static void ActivateApp() { }
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
+        {
+            var account = Stubs.Device.Account("facebook");
+            var result = new Result { Error = Unreachable(account) };
+            if (result.Error == null)
+            {
+                var id = (string)account["id"];
+                result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken("token-" + id, id);
+                result.RawResult = new JsonObject
+                {
+                    ["user_id"] = id, ["access_token"] = result.AccessToken.TokenString,
+                    ["permissions"] = string.Join(",", permissions ?? Enumerable.Empty<string>())
+                }.ToJsonString();
+            }
+            callback?.Invoke(result);
+        }
+
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
+        {
+            var account = Stubs.Device.Account("facebook");
+            var result = new Result { Error = IsLoggedIn ? Unreachable(account) : "Not logged in." };
+            var parts = query.Split('?');
+            var get = result.Error == null && method == HttpMethod.GET;
+            if (get && parts[0] == "/me/friends")
+            {
+                var friends = (account["friends"] as JsonArray ?? new JsonArray())
+                    .Select(f => (JsonNode)new JsonObject { ["id"] = f?["id"]?.DeepClone(), ["name"] = f?["name"]?.DeepClone() });
+                result.RawResult = new JsonObject { ["data"] = new JsonArray(friends.ToArray()) }.ToJsonString();
+            }
+            else if (get && parts[0] == "/me/picture")
+            {
+                var size = (parts.Length > 1 ? parts[1] : "").Split('&').Select(p => p.Split('='))
+                    .Where(p => p.Length == 2 && int.TryParse(p[1], out _)).ToDictionary(p => p[0], p => int.Parse(p[1]));
+                result.Texture = new Texture2D(size.GetValueOrDefault("width", 64), size.GetValueOrDefault("height", 64)) { name = (string)account["name"] };
+            }
+            else result.Error ??= "Unsupported request: " + method + " " + query;
+            callback?.Invoke(result);
+        }
+
+        private static string Unreachable(JsonObject account) =>
+            account == null ? "No Facebook account on this device." : !Stubs.Device.NetworkReachable ? "The network is unreachable." : null;
+
+        public static class Mobile
+        {
+            public static void AppInvite(Uri appLinkUrl) => Debug.Log("[Facebook] app invite " + appLinkUrl);
+        }
+    }
+}
+
+namespace Facebook.MiniJSON
+{
+    public static class Json
+    {
+        public static object Deserialize(string json) => global::MiniJSON.Json.Deserialize(json);
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the game engine's audio (AudioSource, AudioClip): nothing is heard. Play writes
+// `[Audio] <object> plays <clip>` (plus ` (muted)`), and isPlaying holds for the clip's length in
+// scaled time (for ever when looping). A clip is a placeholder: new AudioClip(name[, length]).
+using System;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; private set; }
+
+        public AudioClip(string name, float length = 1f) { this.name = name; this.length = length; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        [SerializeField] private AudioClip _clip;
+        public bool mute, loop;
+        public float volume = 1f, pitch = 1f;
+        [NonSerialized] private bool _playing;
+        [NonSerialized] private float _started;
+
+        /// <summary>Another clip stops what is playing.</summary>
+        public AudioClip clip
+        {
+            get => _clip;
+            set { if (!ReferenceEquals(value, _clip)) _playing = false; _clip = value; }
+        }
+
+        public bool isPlaying => _playing && _clip != null && isActiveAndEnabled
+                                 && (loop || Time.time - _started < _clip.length);
+
+        public void Play()
+        {
+            if (!isActiveAndEnabled) { Debug.LogWarning("Can not play a disabled audio source"); return; }
+            if (_clip == null) return;
+            _playing = true;
+            _started = Time.time;
+            Console.WriteLine($"[Audio] {gameObject.name} plays {_clip.name}{(mute ? " (muted)" : "")}");
+        }
+
+        public void Stop() => _playing = false;
+
+        private void OnDisable() => _playing = false;
+    }
+}

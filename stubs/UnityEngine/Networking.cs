@@ -1,0 +1,64 @@
+// Stand-in for the game engine's web requests (UnityEngine.Networking), only the picture download the
+// game makes: a request completes on the next frame with a placeholder Texture2D named after the url
+// (size from the url's width=/height=, else 64x64); with no network (device.json) it fails with an
+// error and no content.
+using System;
+using System.Text.RegularExpressions;
+
+namespace UnityEngine.Networking
+{
+    public class UnityWebRequest : IDisposable
+    {
+        public string url { get; }
+        public string error { get; private set; }
+        public bool isDone { get; private set; }
+        internal Texture2D Texture;
+        private UnityWebRequestAsyncOperation _operation;
+
+        internal UnityWebRequest(string url) => this.url = url;
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (_operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent");
+            _operation = new UnityWebRequestAsyncOperation(this);
+            Later.NextFrame(Complete);
+            return _operation;
+        }
+
+        private void Complete()
+        {
+            if (Stubs.Device.NetworkReachable)
+                Texture = new Texture2D(Size("width"), Size("height")) { name = url };
+            else
+                error = "Cannot resolve destination host";
+            isDone = true;
+            _operation.Finish();
+        }
+
+        private int Size(string key)
+        {
+            var m = Regex.Match(url, "[?&]" + key + @"=(\d+)");
+            return m.Success ? int.Parse(m.Groups[1].Value) : 64;
+        }
+
+        public void Dispose() { }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) => webRequest = request;
+        internal void Finish() => isDone = true;
+    }
+
+    public static class UnityWebRequestTexture
+    {
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri);
+    }
+
+    public static class DownloadHandlerTexture
+    {
+        /// <summary>The downloaded picture; null before completion or after a failure.</summary>
+        public static Texture2D GetContent(UnityWebRequest www) => www.Texture;
+    }
+}
