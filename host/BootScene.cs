@@ -14,7 +14,9 @@ static class BootScene
     {
         Obj("Main Camera", null, true, "MainCamera").AddComponent<Camera>();
         // AudioController subscribes to AdsManager.Instance in its Awake, so the ads come first.
-        Obj("AdsManager").AddComponent<AdsManager>();
+        var ads = Obj("AdsManager").AddComponent<AdsManager>();
+        // Reward placements in ShowingPlace order: InGame, Store.
+        ads.UnityAds = new UnityAdsData("1000001", "1000002", "video", new[] { "rewardedInGame", "rewardedStore" });
         Obj("PurchaseManager").AddComponent<PurchaseManager>();
         Obj("RemotePlayer").AddComponent<RemotePlayer>();
         BuildAudio();

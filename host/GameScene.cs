@@ -72,7 +72,7 @@ static class GameScene
         var start = Obj("StartTrigger");
         start.AddComponent<Animator>();
         start.AddComponent<StartTrigger>();
-        start.AddComponent<IntroClip>().Length = 1f;
+        start.AddComponent<IntroClip>().Length = 0.5f;
     }
 
     static PowerUpData PowerUp(PowerUpId id, string name, int seconds)
@@ -124,6 +124,7 @@ static class GameScene
         magnet._magnetTrigger = trigger;
         magnet.Maping = ScriptableObject.CreateInstance<MagnetPositionMapping>();
         magnet.Maping.Positions = new[] { new Vector3(0, 0.6f, 0.8f), new Vector3(0, 0.7f, 0.9f), new Vector3(0, 0.8f, 1f) };
+        // A private [SerializeField]: set the way the scene file would set it.
         typeof(MagnetPowerUp).GetField("_magnetObject", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .SetValue(magnet, Obj("Magnet", player.transform));
 
@@ -222,7 +223,7 @@ static class GameScene
         Zone("Danger1", "DangerZone", tutorial, -14.5f);
         Zone("Step2", "Tutorial_Zone", tutorial, -11f);
         Zone("Danger2", "DangerZone", tutorial, -9f);
-        Zone("Finish", "Tutorial_Zone", tutorial, -6f);
+        Zone("Finish", "Tutorial_Zone", tutorial, -7.5f);
         generator.TutorialChunk = new ChunkData { ChunkObject = tutorial, Level = Hardness.None };
 
         var turnOff = Obj("TurnOffChunk", prefabs);
@@ -265,7 +266,7 @@ static class GameScene
         manager.ThisSession = session;
         manager.Background = UiObj("InGamePopupBackground", manager.transform, false);
         manager.Background.AddComponent<Image>().color = new Color(0, 0, 0, 0.6f);
-        manager.Background.AddComponent<Button>().onClick.AddListener(manager.HideViaBg);
+        On(manager.Background.AddComponent<Button>(), manager.HideViaBg);
 
         var save = Popup("SavePopUp", manager.transform);
         manager.SavePopup = save;

@@ -46,8 +46,7 @@ static class MenuScene
         var others = Popup("OtherGamesPopup", popups.transform);
 
         Action close = () => { popups.HidePopUp(); tabs.Hide(); };
-        Button bgButton = popups.Background.AddComponent<Button>();
-        bgButton.onClick.AddListener(() => close());
+        On(popups.Background.AddComponent<Button>(), close);
 
         // Each tab highlights itself and opens its popup; pressing it again closes the popup.
         Button Tab(string name, ButtonType type, GameObject popup)
@@ -67,9 +66,11 @@ static class MenuScene
         BuildGarage(skins, main, shopTab);
         BuildLeaderboard(leaders, row);
         BuildSettings(settings);
-        var link = Btn("OtherGame1", others.transform).gameObject.AddComponent<LinkGame>();
+        Label("OtherGamesTitle", others.transform, "", "more_games");
+        var linkButton = Btn("OtherGame1", others.transform);
+        var link = linkButton.gameObject.AddComponent<LinkGame>();
         link.AndroidLink = "market://details?id=com.example.othergame";
-        link.GetComponent<Button>().onClick.AddListener(link.UseLink);
+        On(linkButton, link.UseLink);
 
         var info = UiObj("Info", safe).AddComponent<InfoPopup>();
         info.Popup = Popup("InfoPopup", info.transform);
@@ -114,7 +115,7 @@ static class MenuScene
         {
             var button = Btn("Car" + i, popup.transform);
             var skin = button.gameObject.AddComponent<CarSkinObject>();
-            button.onClick.AddListener(skin.Action);
+            On(button, skin.Action);
             skin.Toggle = Tgl("Car" + i + "Selected", button.transform);
             skin.Toggle.interactable = false;
             skin.BuyText = UiObj("Car" + i + "Buy", button.transform);
@@ -175,10 +176,10 @@ static class MenuScene
         var row = Img("FriendRow", prefabs).gameObject.AddComponent<FriendUI>();
         row.Background = row.GetComponent<Image>();
         row.Selected = new Color(1f, 0.6f, 0f);
-        row.Id = Label("Rank", row.transform);
-        row.Pic = UiObj("Picture", row.transform).AddComponent<RawImage>();
-        row.Name = Label("Name", row.transform);
-        row.Score = Label("RowScore", row.transform);
+        row.Id = Label("FriendRank", row.transform);
+        row.Pic = UiObj("FriendPicture", row.transform).AddComponent<RawImage>();
+        row.Name = Label("FriendName", row.transform);
+        row.Score = Label("FriendScore", row.transform);
         return row;
     }
 }

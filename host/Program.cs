@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using CoreInput;
 using Firebase.Messaging;
 using Unity.Entities;
 using UnityEngine;
@@ -25,6 +24,7 @@ static class Program
         // The boot ends in the menu; a decision popup or a sign-in wait may still need commands.
         for (var frame = 0; frame < 30 * 60 && SceneManager.GetActiveScene().name != "Menu"; frame++)
             Frame();
+        Frame(); // the first menu frame: its Start methods run
         Screen();
 
         var input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
@@ -58,7 +58,7 @@ static class Program
                 return;
             case "click":
                 var button = Active<Button>(arg);
-                if (button == null || !button.interactable)
+                if (button == null || !button.interactable || !button.isActiveAndEnabled)
                 {
                     Error("no active interactable button " + arg);
                     return;
@@ -68,7 +68,7 @@ static class Program
                 return;
             case "toggle":
                 var toggle = Active<Toggle>(arg);
-                if (toggle == null || !toggle.interactable)
+                if (toggle == null || !toggle.interactable || !toggle.isActiveAndEnabled)
                 {
                     Error("no active interactable toggle " + arg);
                     return;
@@ -106,7 +106,10 @@ static class Program
         }
     }
 
-    /// <summary>A finger puts down mid-screen and slides 300 px sideways over three frames.</summary>
+    /// <summary>
+    /// A finger puts down mid-screen and slides 300 px sideways over three frames; then 0.2 s more run
+    /// so that a lane change on the road has ended before the next command.
+    /// </summary>
     private static void Swipe(int direction)
     {
         var start = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
@@ -116,7 +119,7 @@ static class Program
             var position = start + new Vector2(direction * 150f * i, 0);
             Input.QueueTouches(new Touch { fingerId = 0, phase = phases[i], position = position, deltaPosition = new Vector2(i == 0 ? 0 : direction * 150f, 0) });
         }
-        Frames(phases.Length + 1);
+        Frames(phases.Length + 12);
     }
 
     private static void Frames(int count)
@@ -155,8 +158,9 @@ static class Program
     /// <summary>Every live object under the host's roots, parents before children.</summary>
     private static IEnumerable<GameObject> All()
     {
+        Ui.Roots.RemoveAll(r => r == null);
         var stack = new Stack<Transform>();
-        foreach (var root in Ui.Roots.Where(r => r != null).Reverse()) stack.Push(root.transform);
+        foreach (var root in Enumerable.Reverse(Ui.Roots)) stack.Push(root.transform);
         while (stack.Count > 0)
         {
             var t = stack.Pop();
@@ -176,7 +180,8 @@ static class Program
             if (text != null && !string.IsNullOrEmpty(text.text))
                 Console.WriteLine("text " + go.name + ": " + text.text.Replace("\n", " "));
         }
-        foreach (var popup in Ui.Popups.Where(p => p != null && p.activeInHierarchy))
+        Ui.Popups.RemoveAll(p => p == null);
+        foreach (var popup in Ui.Popups.Where(p => p.activeInHierarchy))
             Console.WriteLine("popup: " + popup.name);
         if (scene == "Game")
         {

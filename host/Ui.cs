@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using Services;
 using Services.Sounds;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -49,19 +50,14 @@ static class Ui
         return go;
     }
 
-    public static Text Label(string name, Transform parent, string text = "", string key = null, bool upper = false)
+    public static Text Label(string name, Transform parent, string text = "", string key = null)
     {
         var t = UiObj(name, parent).AddComponent<Text>();
         t.font = Font;
         t.fontSize = 40;
         t.color = Color.white;
         t.text = text;
-        if (key != null)
-        {
-            var item = t.gameObject.AddComponent<LocalizationItem>();
-            item.Key = key;
-            item.UseUpperCase = upper;
-        }
+        if (key != null) t.gameObject.AddComponent<LocalizationItem>().Key = key;
         return t;
     }
 
@@ -77,10 +73,13 @@ static class Ui
     {
         var b = Img(name, parent).gameObject.AddComponent<Button>();
         var sound = b.gameObject.AddComponent<AudioExecutor>();
-        b.onClick.AddListener(() => sound.OnButtonClick());
-        foreach (var a in onClick) b.onClick.AddListener(() => a());
+        On(b, sound.OnButtonClick);
+        foreach (var a in onClick) On(b, a);
         return b;
     }
+
+    /// <summary>A listener as the scene wires it in the editor: persistent, it survives RemoveAllListeners.</summary>
+    public static void On(Button b, Action a) => UnityEventTools.AddPersistentListener(b.onClick, () => a());
 
     /// <summary>A button with a localized caption under it.</summary>
     public static Button Btn(string name, Transform parent, string key, params Action[] onClick)
@@ -116,5 +115,4 @@ static class Ui
         box.isTrigger = trigger;
         return box;
     }
-
 }
