@@ -20,6 +20,10 @@ static class BootScene
         Obj("PurchaseManager").AddComponent<PurchaseManager>();
         Obj("RemotePlayer").AddComponent<RemotePlayer>();
         BuildAudio();
+        // The font by language that localized texts take (the "Font Map" asset): one font for all.
+        var fonts = ScriptableObject.CreateInstance<FontMap>();
+        fonts.Fonts = new[] { new FontConfig { Languages = new[] { SystemLanguage.English }, Font = Ui.Font } };
+        Resources.Register("Font Map", fonts);
 
         var achievements = Obj("AchievementManager").AddComponent<AchievementManager>();
         achievements.DefaultDataAndroid = DefaultAchievements();

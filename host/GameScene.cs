@@ -39,6 +39,7 @@ static class GameScene
 
         var canvas = UiObj("Canvas", null);
         canvas.AddComponent<Canvas>();
+        canvas.AddComponent<CanvasScalerController>(); // with the CanvasScaler it requires
         var powerUps = Obj("PowerUpManager").AddComponent<PowerUpManager>();
         powerUps.HulkData = PowerUp(PowerUpId.Hulk, "Hulk", 10);
         powerUps.MagnetData = PowerUp(PowerUpId.Magnet, "Magnet", 10);
@@ -94,7 +95,9 @@ static class GameScene
         var body = player.GetComponent<Rigidbody>();
         body.useGravity = false;
         var box = player.AddComponent<BoxCollider>();
-        box.size = new Vector3(0.9f, 0.5f, 1.8f);
+        // A unit tall from the road up (centre 0.25 above the origin, see BoxColliderSizes): grown five
+        // times and raised to 2 by the hulk, it still reaches the obstacles it knocks away.
+        box.size = new Vector3(0.9f, 1f, 1.8f);
         player.AddComponent<SwipeManager>();
         player.AddComponent<InputController>();
         player.AddComponent<HulkPowerUp>();
@@ -219,10 +222,12 @@ static class GameScene
         tutorial.AddComponent<Tutorial>();
         // Chunk z runs from -25 to 25; the chunk starts 17.5 ahead of the car. Step 1 asks for a left
         // move (a danger zone makes it if the player does not), step 2 for a right one, then it ends.
+        // Step 2 asks only once the centre obstacle (z -12) is behind the car, and its danger zone
+        // comes while the left one (z -7) is still far enough ahead to leave that lane.
         Zone("Step1", "Tutorial_Zone", tutorial, -16f);
         Zone("Danger1", "DangerZone", tutorial, -14.5f);
-        Zone("Step2", "Tutorial_Zone", tutorial, -11f);
-        Zone("Danger2", "DangerZone", tutorial, -9f);
+        Zone("Step2", "Tutorial_Zone", tutorial, -9.4f);
+        Zone("Danger2", "DangerZone", tutorial, -8.1f);
         Zone("Finish", "Tutorial_Zone", tutorial, -7.5f);
         generator.TutorialChunk = new ChunkData { ChunkObject = tutorial, Level = Hardness.None };
 

@@ -82,7 +82,7 @@ static class MenuScene
     {
         var store = popup.AddComponent<StoreController>();
         store.MainMenuUI = main;
-        Label("StoreTitle", popup.transform, "", "shop");
+        Label("StoreTitle", popup.transform, "", "shop").GetComponent<Services.LocalizationItem>().UseUpperCase = true; // a title in capitals
         var scroll = UiObj("StoreScroll", popup.transform).AddComponent<ScrollRect>();
         store.Content = (RectTransform)UiObj("StoreContent", scroll.transform).transform;
         scroll.content = store.Content;
@@ -107,7 +107,7 @@ static class MenuScene
         var garage = popup.AddComponent<CarSkinController>();
         garage.MainMenu = main;
         garage.StoreButton = shopTab;
-        Label("GarageTitle", popup.transform, "", "garage");
+        Label("GarageTitle", popup.transform, "", "garage").GetComponent<Services.LocalizationItem>().UseUpperCase = true; // a title in capitals
         garage.CarsInCollection = Label("CarsInCollection", popup.transform);
         garage.TotalCars = Label("TotalCars", popup.transform);
         garage.Skins = new System.Collections.Generic.List<CarSkinObject>();

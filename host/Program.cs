@@ -183,12 +183,53 @@ static class Program
         Ui.Popups.RemoveAll(p => p == null);
         foreach (var popup in Ui.Popups.Where(p => p.activeInHierarchy))
             Console.WriteLine("popup: " + popup.name);
+        // Leaderboard rows in order: rank | name | score, and "| you" on the highlighted one.
+        foreach (var row in All().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UI.FriendUI>()).Where(r => r != null))
+            Console.WriteLine("row: " + row.Id.text + " | " + row.Name.text + " | " + row.Score.text + (row.Background.color == row.Selected ? " | you" : ""));
+        MenuAndCanvas();
         if (scene == "Game")
         {
             var player = UnityEngine.Object.FindObjectOfType<PlayerController>();
             if (player != null) Console.WriteLine("car lane: " + player.Position);
             Console.WriteLine("chunks: " + SeenChunks.Count(t => t == null));
+            // What the run shows beyond texts: world speed (and the airplane boost), a hidden car, the
+            // rival's score (also while its panel is hidden); the power-ups that are on, the indicator's
+            // share left and the camera's field of view.
+            var ups = UnityEngine.Object.FindObjectOfType<PowerUps.PowerUpManager>();
+            var rival = UnityEngine.Object.FindObjectOfType<Opponent>();
+            string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
+            Console.WriteLine("run: speed " + F(GameMovement.Speed) + (GameMovement.Boost ? " boost" : "")
+                + (player != null && !player.Car.activeSelf ? ", car hidden" : "")
+                + (rival != null && !string.IsNullOrEmpty(rival.Score.text) ? ", rival " + rival.Score.text + (rival.Data.activeSelf ? "" : " hidden") : ""));
+            if (ups != null && Camera.main != null)
+            {
+                var on = string.Join(" ", new[] { ups.IsHulkActive ? "hulk" : null, ups.IsMagnetActive ? "magnet" : null, ups.IsAirplaneActive ? "airplane" : null }.Where(n => n != null));
+                Console.WriteLine("power-ups: " + (on == "" ? "none" : on) + ", indicator " + F(ups.Indication.Percents)
+                    + (ups.Indication.AnimationController.GetBool("open") ? " open" : "") + ", fov " + F(Camera.main.fieldOfView));
+            }
         }
         Console.WriteLine("==");
+    }
+
+    /// <summary>
+    /// What the menu draws beyond texts (the car picture: sprite size "as" shown size; the tabs'
+    /// alphas: shop, garage, leaderboard, settings, more games), and how the canvas is fitted (the
+    /// scaler's match, the safe area's anchors min x y max x y, how many texts shrink to fit).
+    /// </summary>
+    private static void MenuAndCanvas()
+    {
+        string N(float f) => f.ToString("0.###", CultureInfo.InvariantCulture);
+        var menu = UnityEngine.Object.FindObjectOfType<UIMainMenu>();
+        var tabs = UnityEngine.Object.FindObjectOfType<UIManager>();
+        if (menu != null && tabs != null && menu.Car.sprite != null)
+            Console.WriteLine($"menu: car {menu.Car.sprite.texture.width}x{menu.Car.sprite.texture.height} as "
+                + $"{N(menu.Car.rectTransform.sizeDelta.x)}x{N(menu.Car.rectTransform.sizeDelta.y)}, tabs "
+                + string.Join(" ", new[] { tabs.ShopButton, tabs.SkinsButton, tabs.LeaderButton, tabs.SettingsButton, tabs.OtherButton }.Select(i => N(i.color.a))));
+        var scaler = UnityEngine.Object.FindObjectOfType<CanvasScaler>();
+        if (scaler == null) return;
+        var safe = UnityEngine.Object.FindObjectOfType<CanvasHelper>()?.SaveAreaTransform;
+        var fit = All().Count(g => g.activeInHierarchy && g.GetComponent<Text>() is Text t && t.resizeTextForBestFit);
+        Console.WriteLine("canvas: match " + N(scaler.matchWidthOrHeight) + (safe == null ? "" : ", safe area "
+            + string.Join(" ", new[] { safe.anchorMin.x, safe.anchorMin.y, safe.anchorMax.x, safe.anchorMax.y }.Select(N))) + ", best fit " + fit);
     }
 }

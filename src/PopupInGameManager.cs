@@ -42,9 +42,10 @@ public class PopupInGameManager : MonoBehaviour
 
     public void Show(GameObject popup)
     {
-        // After 10 revive offers the save popup is replaced by the score popup.
+        // After 10 revive offers the save popup is replaced by the score popup, and the session ends.
         if (_activationSaveTimes == 10 && popup.name == "SavePopUp")
         {
+            ThisSession.EndSession();
             Show(ScorePopup);
             return;
         }

@@ -26,6 +26,15 @@ namespace Tests
             return this;
         }
 
+        private int? _seed;
+
+        /// <summary>The engine's random seed (GAME_SEED) for a run that needs another layout.</summary>
+        public GameRun Seed(int seed)
+        {
+            _seed = seed;
+            return this;
+        }
+
         /// <summary>Starts the game, types the commands and returns everything it printed.</summary>
         public string Play(params string[] commands)
         {
@@ -38,6 +47,7 @@ namespace Tests
                 UseShellExecute = false,
             };
             info.Environment["GAME_DATA"] = Data;
+            if (_seed != null) info.Environment["GAME_SEED"] = _seed.ToString();
             using var process = Process.Start(info);
             var error = process.StandardError.ReadToEndAsync();
             foreach (var command in commands.Append("quit"))

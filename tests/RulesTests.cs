@@ -13,6 +13,7 @@ using ValueType = Utilities.Achievements.ValueType;
 
 namespace Tests
 {
+    [Collection("InProcess")]
     public class RulesTests
     {
         [ModuleInitializer]

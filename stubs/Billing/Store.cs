@@ -2,7 +2,7 @@
 // catalog (ids and prices); prices come back as strings in the currency and format of the device
 // country (Stubs.Device.Country). Every purchase is answered unpaid ("payment declined") unless a
 // test has called PayNextPurchase(); paid purchases are remembered in memory until consumed, and
-// Restore() returns those.
+// Restore() returns those (and writes `[Billing] restore: <n> purchases`).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -53,7 +53,10 @@ namespace Stubs.Billing
 
         public static string[] Restore()
         {
-            lock (Catalog) return Unconsumed.ToArray();
+            string[] held;
+            lock (Catalog) held = Unconsumed.ToArray();
+            System.Console.WriteLine("[Billing] restore: " + held.Length + " purchases");
+            return held;
         }
 
         // The country's own language first (ru-RU), then English (en-US), then any culture of it.

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's audio (AudioSource, AudioClip): nothing is heard. Play writes
-// `[Audio] <object> plays <clip>` (plus ` (muted)`), and isPlaying holds for the clip's length in
-// scaled time (for ever when looping). A clip is a placeholder: new AudioClip(name[, length]).
+// `[Audio] <object> plays <clip>` (plus ` at pitch <p>` when not 1, and ` (muted)`), and isPlaying
+// holds for the clip's length in scaled time (for ever when looping). A clip is a placeholder:
+// new AudioClip(name[, length]).
 using System;
 
 namespace UnityEngine
@@ -36,7 +37,7 @@ namespace UnityEngine
             if (_clip == null) return;
             _playing = true;
             _started = Time.time;
-            Console.WriteLine($"[Audio] {gameObject.name} plays {_clip.name}{(mute ? " (muted)" : "")}");
+            Console.WriteLine($"[Audio] {gameObject.name} plays {_clip.name}{(pitch != 1f ? FormattableString.Invariant($" at pitch {pitch:0.##}") : "")}{(mute ? " (muted)" : "")}");
         }
 
         public void Stop() => _playing = false;

@@ -27,6 +27,9 @@ namespace Utilities.Achievements
         private Dictionary<string, IAchievement> _achievements;
         private bool _alreadyInDelay;
 
+        // Set before Init too, so callers reach the entry points that do nothing until Init.
+        private void Awake() => Instance = this;
+
         /// <summary>
         /// Passing null loads the Android defaults; otherwise saved player achievements replace
         /// Data. The index tables below assume Data has at least 14 entries in a fixed order.
