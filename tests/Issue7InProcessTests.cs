@@ -1,21 +1,13 @@
 // Issue 7: public calls nothing in the game calls (account links, content assets, the JNI wrapper),
 // through the game's classes in this process (RulesTests' data folder and network).
 using System;
-using System.Linq;
 using System.Threading;
 using BraroRix.Ads;
-using BraroRix.Purchasing;
 using Com.Google.Android.Gms.Common.Api;
 using Com.Google.Android.Gms.Games;
 using Game;
 using Game.Car;
-using GooglePlayGames;
-using Stubs.Billing;
 using UnityEngine;
-using UnityEngine.UI;
-using Utilities.Achievements;
-using Utilities.Currency;
-using Utilities.Profile;
 using Xunit;
 
 namespace Tests

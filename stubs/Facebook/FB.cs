@@ -14,7 +14,7 @@ namespace Facebook.Unity
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -23,10 +23,7 @@ namespace Facebook.Unity
         string RawResult { get; }
     }
 
-    public interface ILoginResult : IResult
-    {
-        AccessToken AccessToken { get; }
-    }
+    public interface ILoginResult : IResult { }
 
     public interface IGraphResult : IResult
     {
@@ -36,18 +33,16 @@ namespace Facebook.Unity
     internal class Result : ILoginResult, IGraphResult
     {
         public string Error { get; set; }
-        public bool Cancelled { get; set; }
+        public bool Cancelled { get; }
         public string RawResult { get; set; }
-        public AccessToken AccessToken { get; set; }
         public Texture2D Texture { get; set; }
     }
 
     public class AccessToken
     {
-        public AccessToken(string tokenString, string userId) { TokenString = tokenString; UserId = userId; }
+        public AccessToken(string userId) { UserId = userId; }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
-        public string TokenString { get; }
         public string UserId { get; }
     }
 
@@ -69,16 +64,7 @@ namespace Facebook.Unity
         {
             var account = Stubs.Device.Account("facebook");
             var result = new Result { Error = Unreachable(account) };
-            if (result.Error == null)
-            {
-                var id = (string)account["id"];
-                result.AccessToken = AccessToken.CurrentAccessToken = new AccessToken("token-" + id, id);
-                result.RawResult = new JsonObject
-                {
-                    ["user_id"] = id, ["access_token"] = result.AccessToken.TokenString,
-                    ["permissions"] = string.Join(",", permissions ?? Enumerable.Empty<string>())
-                }.ToJsonString();
-            }
+            if (result.Error == null) AccessToken.CurrentAccessToken = new AccessToken((string)account["id"]);
             callback?.Invoke(result);
         }
 

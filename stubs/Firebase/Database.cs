@@ -41,7 +41,7 @@ namespace Firebase.Database
             if (_byValue && node is JsonObject children)
                 node = new JsonObject(children.OrderBy(c => c, Comparer<KeyValuePair<string, JsonNode>>.Create(Tree.CompareByValue))
                     .Select(c => KeyValuePair.Create(c.Key, c.Value?.DeepClone())).ToList());
-            return Task.FromResult(new DataSnapshot(Path.LastOrDefault(), node));
+            return Task.FromResult(new DataSnapshot(node));
         }
     }
 
@@ -71,10 +71,8 @@ namespace Firebase.Database
     {
         private readonly JsonNode _node;
 
-        internal DataSnapshot(string key, JsonNode node) { Key = key; _node = node; }
+        internal DataSnapshot(JsonNode node) { _node = node; }
 
-        public string Key { get; }
-        public bool Exists => _node != null;
         public object Value => Tree.ToValue(_node);
 
         public object GetValue(bool useExportFormat) => Value;
@@ -83,11 +81,10 @@ namespace Firebase.Database
 
         public DataSnapshot Child(string path)
         {
-            var parts = Tree.Split(path);
             var node = _node;
-            foreach (var part in parts)
+            foreach (var part in Tree.Split(path))
                 node = (node as JsonObject)?[part];
-            return new DataSnapshot(parts.LastOrDefault() ?? Key, node);
+            return new DataSnapshot(node);
         }
     }
 

@@ -11,7 +11,6 @@ namespace UnityEngine.Advertisements
     public enum ShowResult
     {
         Failed,
-        Skipped,
         Finished
     }
 
@@ -26,7 +25,7 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        public static void Initialize(string gameId, bool testMode = false)
+        public static void Initialize(string gameId, bool testMode)
         {
             isInitialized = !string.IsNullOrEmpty(gameId);
         }

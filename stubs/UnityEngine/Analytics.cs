@@ -8,11 +8,11 @@ using System.Linq;
 namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult { Ok }
-    public enum ScreenName { None, MainMenu, Settings, Inventory, Leaderboard }
-    public enum AuthorizationNetwork { None, Internal, Facebook }
-    public enum AcquisitionType { Soft, Premium }
-    public enum AdvertisingNetwork { None, AdMob, UnityAds }
-    public enum StoreType { Soft, Premium }
+    public enum ScreenName { MainMenu, Settings, Inventory, Leaderboard }
+    public enum AuthorizationNetwork { Internal, Facebook }
+    public enum AcquisitionType { Soft }
+    public enum AdvertisingNetwork { AdMob, UnityAds }
+    public enum StoreType { Premium }
 
     public static class AnalyticsEvent
     {
@@ -25,7 +25,7 @@ namespace UnityEngine.Analytics
             return AnalyticsResult.Ok;
         }
 
-        public static AnalyticsResult Custom(string customEventName, IDictionary<string, object> eventData = null) =>
+        public static AnalyticsResult Custom(string customEventName, IDictionary<string, object> eventData) =>
             Send(customEventName, eventData);
 
         public static AnalyticsResult ScreenVisit(ScreenName screenName, IDictionary<string, object> eventData = null) =>
@@ -34,42 +34,39 @@ namespace UnityEngine.Analytics
         public static AnalyticsResult ScreenVisit(string screenName, IDictionary<string, object> eventData = null) =>
             Send("screen_visit", eventData, ("screen_name", screenName));
 
-        public static AnalyticsResult TutorialStart(string tutorialId = null, IDictionary<string, object> eventData = null) =>
-            Send("tutorial_start", eventData, ("tutorial_id", tutorialId));
+        public static AnalyticsResult TutorialStart(string tutorialId) =>
+            Send("tutorial_start", null, ("tutorial_id", tutorialId));
 
-        public static AnalyticsResult TutorialStep(int stepIndex, string tutorialId = null, IDictionary<string, object> eventData = null) =>
-            Send("tutorial_step", eventData, ("step_index", stepIndex), ("tutorial_id", tutorialId));
+        public static AnalyticsResult TutorialStep(int stepIndex, string tutorialId) =>
+            Send("tutorial_step", null, ("step_index", stepIndex), ("tutorial_id", tutorialId));
 
-        public static AnalyticsResult TutorialComplete(string tutorialId = null, IDictionary<string, object> eventData = null) =>
-            Send("tutorial_complete", eventData, ("tutorial_id", tutorialId));
+        public static AnalyticsResult TutorialComplete(string tutorialId) =>
+            Send("tutorial_complete", null, ("tutorial_id", tutorialId));
 
-        public static AnalyticsResult UserSignup(AuthorizationNetwork authorizationNetwork, IDictionary<string, object> eventData = null) =>
-            Send("user_signup", eventData, ("authorization_network", authorizationNetwork));
+        public static AnalyticsResult UserSignup(AuthorizationNetwork authorizationNetwork) =>
+            Send("user_signup", null, ("authorization_network", authorizationNetwork));
 
-        public static AnalyticsResult AdOffer(bool rewarded, AdvertisingNetwork network = AdvertisingNetwork.None,
-            string placementId = null, IDictionary<string, object> eventData = null) =>
-            Send("ad_offer", eventData, ("rewarded", rewarded), ("network", network), ("placement_id", placementId));
+        public static AnalyticsResult AdOffer(bool rewarded, AdvertisingNetwork network) =>
+            Send("ad_offer", null, ("rewarded", rewarded), ("network", network));
 
-        public static AnalyticsResult StoreItemClick(StoreType storeType, string itemId, string itemName = null,
-            IDictionary<string, object> eventData = null) =>
-            Send("store_item_click", eventData, ("type", storeType), ("item_id", itemId), ("item_name", itemName));
+        public static AnalyticsResult StoreItemClick(StoreType storeType, string itemId) =>
+            Send("store_item_click", null, ("type", storeType), ("item_id", itemId));
 
-        public static AnalyticsResult GameStart(IDictionary<string, object> eventData = null) => Send("game_start", eventData);
+        public static AnalyticsResult GameStart() => Send("game_start", null);
 
-        public static AnalyticsResult GameOver(string levelName = null, IDictionary<string, object> eventData = null) =>
-            Send("game_over", eventData, ("level_name", levelName));
+        public static AnalyticsResult GameOver() => Send("game_over", null);
 
         public static AnalyticsResult ItemAcquired(AcquisitionType currencyType, string transactionContext, float amount,
-            string itemId, float balance, IDictionary<string, object> eventData = null) =>
-            Item("item_acquired", currencyType, transactionContext, amount, itemId, balance, eventData);
+            string itemId, float balance) =>
+            Item("item_acquired", currencyType, transactionContext, amount, itemId, balance);
 
         public static AnalyticsResult ItemSpent(AcquisitionType currencyType, string transactionContext, float amount,
-            string itemId, float balance, IDictionary<string, object> eventData = null) =>
-            Item("item_spent", currencyType, transactionContext, amount, itemId, balance, eventData);
+            string itemId, float balance) =>
+            Item("item_spent", currencyType, transactionContext, amount, itemId, balance);
 
         private static AnalyticsResult Item(string name, AcquisitionType type, string context, float amount, string itemId,
-            float balance, IDictionary<string, object> eventData) =>
-            Send(name, eventData, ("currency_type", type), ("transaction_context", context), ("amount", amount),
+            float balance) =>
+            Send(name, null, ("currency_type", type), ("transaction_context", context), ("amount", amount),
                 ("item_id", itemId), ("balance", balance));
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public IntPtr GetRawObject() => _handle;
 
         public T Call<T>(string methodName, params object[] args) => Answer(methodName, args) is T t ? t : default;
-        public void Call(string methodName, params object[] args) => Answer(methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) => Answer(methodName, args) is T t ? t : default;
         public void CallStatic(string methodName, params object[] args) => Answer(methodName, args);
         public T GetStatic<T>(string fieldName) => Answer(fieldName, null) is T t ? t : default;

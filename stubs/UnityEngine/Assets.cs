@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public static void Register(string path, Object asset) => Assets[path] = asset;
 
-        public static Object Load(string path) => Load<Object>(path);
-
         public static T Load<T>(string path) where T : Object
         {
             if (!Assets.TryGetValue(path, out var asset))
@@ -39,7 +37,7 @@ namespace UnityEngine
             return asset as T;
         }
 
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1 };
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
     }
 
     public class AssetBundle : Object

@@ -1,16 +1,14 @@
 // Stand-in for the game engine's audio (AudioSource, AudioClip): nothing is heard. Play writes
 // `[Audio] <object> plays <clip>` (plus ` at pitch <p>` when not 1, and ` (muted)`), and isPlaying
-// holds for the clip's length in scaled time (for ever when looping). A clip is a placeholder:
-// new AudioClip(name[, length]).
+// holds for one second of scaled time, a placeholder clip's length (for ever when looping). A clip is a
+// placeholder: new AudioClip(name).
 using System;
 
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
-        public AudioClip(string name, float length = 1f) { this.name = name; this.length = length; }
+        public AudioClip(string name) => this.name = name;
     }
 
     public class AudioSource : Behaviour
@@ -29,7 +27,7 @@ namespace UnityEngine
         }
 
         public bool isPlaying => _playing && _clip != null && isActiveAndEnabled
-                                 && (loop || Time.time - _started < _clip.length);
+                                 && (loop || Time.time - _started < 1f);
 
         public void Play()
         {

@@ -1,20 +1,18 @@
-// Stand-in for the game engine's API: AnimationCurve (Hermite interpolation by the keys' tangents, so
-// keys with flat tangents ease in and out), Keyframe, WrapMode, and Random (System.Random, seeded
+// Stand-in for the game engine's API: AnimationCurve (Hermite interpolation with flat tangents, so
+// each key eases in and out), Keyframe, WrapMode, and Random (System.Random, seeded
 // from $GAME_SEED or a fixed seed).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, PingPong = 4 }
 
     [Serializable]
     public struct Keyframe
     {
         public float time { get; set; }
         public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
         public Keyframe(float time, float value) : this() { this.time = time; this.value = value; }
     }
 
@@ -50,18 +48,15 @@ namespace UnityEngine
             var span = last.time - first.time;
             if (time > last.time && span > 0)
             {
-                if (postWrapMode == WrapMode.Loop) time = first.time + Mathf.Repeat(time - first.time, span);
-                else if (postWrapMode == WrapMode.PingPong) time = first.time + Mathf.PingPong(time - first.time, span);
+                if (postWrapMode == WrapMode.PingPong) time = first.time + Mathf.PingPong(time - first.time, span);
             }
             if (time <= first.time) return first.value;
             if (time >= last.time) return last.value;
             var i = m_Keys.FindIndex(k => k.time > time);
             Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
-            var dt = k1.time - k0.time;
-            var t = (time - k0.time) / dt;
+            var t = (time - k0.time) / (k1.time - k0.time);
             float t2 = t * t, t3 = t2 * t;
-            return (2 * t3 - 3 * t2 + 1) * k0.value + (t3 - 2 * t2 + t) * k0.outTangent * dt
-                + (-2 * t3 + 3 * t2) * k1.value + (t3 - t2) * k1.inTangent * dt;
+            return (2 * t3 - 3 * t2 + 1) * k0.value + (-2 * t3 + 3 * t2) * k1.value;
         }
     }
 

@@ -77,6 +77,7 @@ namespace UnityEngine
             PlayerPrefs.Save();
             PlayerPrefs.Unload();
             context.Clear();
+            RemoteSettings.Reset();
             frame = 0;
             time = 0;
             Time.timeScale = 1;

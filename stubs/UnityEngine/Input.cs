@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
-    public enum KeyCode { Escape = 27, Space = 32, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { Space = 32 }
 
     public struct Touch
     {

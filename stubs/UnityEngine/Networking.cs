@@ -1,7 +1,6 @@
 // Stand-in for the game engine's web requests (UnityEngine.Networking), only the picture download the
 // game makes: a request completes on the next frame with a placeholder Texture2D named after the url
-// (size from the url's width=/height=, else 64x64); with no network (device.json) it fails with an
-// error and no content.
+// (size from the url's width=/height=, else 64x64); with no network (device.json) it fails: no content.
 using System;
 using System.Text.RegularExpressions;
 
@@ -10,8 +9,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public string url { get; }
-        public string error { get; private set; }
-        public bool isDone { get; private set; }
         internal Texture2D Texture;
         private UnityWebRequestAsyncOperation _operation;
 
@@ -20,7 +17,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (_operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent");
-            _operation = new UnityWebRequestAsyncOperation(this);
+            _operation = new UnityWebRequestAsyncOperation();
             Later.NextFrame(Complete);
             return _operation;
         }
@@ -29,10 +26,7 @@ namespace UnityEngine.Networking
         {
             if (Stubs.Device.NetworkReachable)
                 Texture = new Texture2D(Size("width"), Size("height")) { name = url };
-            else
-                error = "Cannot resolve destination host";
-            isDone = true;
-            _operation.Finish();
+            _operation.isDone = true;
         }
 
         private int Size(string key)
@@ -44,12 +38,7 @@ namespace UnityEngine.Networking
         public void Dispose() { }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; }
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) => webRequest = request;
-        internal void Finish() => isDone = true;
-    }
+    public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
     public static class UnityWebRequestTexture
     {

@@ -32,9 +32,9 @@ namespace UnityEngine
         private static double? Number(string key) =>
             Values[key] is JsonValue v && v.TryGetValue(out double d) ? d : null;
 
-        public static int GetInt(string key, int defaultValue = 0) => Number(key) is double d ? (int)d : defaultValue;
+        public static int GetInt(string key, int defaultValue) => Number(key) is double d ? (int)d : defaultValue;
 
-        public static float GetFloat(string key, float defaultValue = 0f) => Number(key) is double d ? (float)d : defaultValue;
+        public static float GetFloat(string key, float defaultValue) => Number(key) is double d ? (float)d : defaultValue;
 
         public static int GetCount() => Values.Count;
 

@@ -1,7 +1,6 @@
 // Stand-in for the game engine's rendering side (Screen, Camera, renderers, Animator, ParticleSystem)
 // and its art placeholders (Material, Texture2D, Sprite, Font): plain data with a name, nothing drawn.
 // The screen comes from device.json "screen" (width, height, safeArea [x, y, w, h]); default 1080x1920.
-using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -75,10 +74,9 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+            new Sprite { texture = texture, name = texture != null ? texture.name : "" };
     }
 
     /// <summary>Keeps its parameters; a trigger reads as a set bool (GetBool) until nothing consumes it.</summary>
@@ -90,37 +88,30 @@ namespace UnityEngine
         public void SetTrigger(string name) => _parameters[name] = true;
     }
 
-    /// <summary>Plays for duration + the longest start lifetime in scaled time (forever when looping).</summary>
+    /// <summary>Nothing is emitted: Play and Stop change nothing; main reads the duration and start lifetime.</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] private float _duration = 5f;
         [SerializeField] private MinMaxCurve _startLifetime = 5f;
-        [SerializeField] private bool _loop = true;
-        [NonSerialized] private bool _playing;
-        [NonSerialized] private float _started;
 
         public MainModule main => new MainModule(this);
 
-        public bool isPlaying => _playing && (_loop || Time.time - _started < _duration + _startLifetime.constantMax);
+        public void Play() { }
 
-        public void Play() { _playing = true; _started = Time.time; }
-
-        public void Stop() => _playing = false;
+        public void Stop() { }
 
         public struct MainModule
         {
             private readonly ParticleSystem _system;
             internal MainModule(ParticleSystem system) => _system = system;
-            public float duration { get => _system._duration; set => _system._duration = value; }
-            public MinMaxCurve startLifetime { get => _system._startLifetime; set => _system._startLifetime = value; }
-            public bool loop { get => _system._loop; set => _system._loop = value; }
+            public float duration => _system._duration;
+            public MinMaxCurve startLifetime => _system._startLifetime;
         }
 
         public struct MinMaxCurve
         {
-            public float constantMin, constantMax;
-            public MinMaxCurve(float constant) { constantMin = constantMax = constant; }
-            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+            public float constantMin;
+            public MinMaxCurve(float constant) { constantMin = constant; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
     }

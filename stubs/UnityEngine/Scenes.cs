@@ -8,13 +8,12 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         private static readonly Dictionary<string, (int index, Action build)> scenes = new Dictionary<string, (int, Action)>();
-        private static Scene active = new Scene { buildIndex = -1 };
+        private static Scene active;
         private static (string name, AsyncOperation op)? pending;
 
         /// <summary>Host side: makes a scene loadable by name and build index.</summary>
@@ -53,18 +52,17 @@ namespace UnityEngine.SceneManagement
         internal static void ApplyPending()
         {
             if (pending is not (string name, AsyncOperation op)) return;
-            if (!op.allowSceneActivation) { op.progress = 0.9f; return; }
+            if (!op.allowSceneActivation) return;
             pending = null;
-            active = new Scene { name = name, buildIndex = scenes[name].index };
+            active = new Scene { name = name };
             Engine.BuildScene(scenes[name].build);
-            op.progress = 1;
             op.isDone = true;
         }
 
         internal static void Reset()
         {
             pending = null;
-            active = new Scene { buildIndex = -1 };
+            active = default;
         }
     }
 }

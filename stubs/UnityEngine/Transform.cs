@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -15,7 +15,6 @@ namespace UnityEngine
         private Quaternion _lr = Quaternion.identity;
 
         public Vector3 localPosition { get => _lp; set => _lp = value; }
-        public Quaternion localRotation { get => _lr; set => _lr = value; }
         public Vector3 localScale { get => _ls; set => _ls = value; }
         public Vector3 localEulerAngles { get => _lr.eulerAngles; set => _lr = Quaternion.Euler(value); }
 
@@ -51,13 +50,12 @@ namespace UnityEngine
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
-            if (relativeTo == Space.World) axis = Quaternion.Inverse(rotation) * axis;
             var q = _lr * Quaternion.AngleAxis(angle, axis);
             var n = System.MathF.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
             _lr = new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
         }
 
-        public Transform parent { get => parentTr; set => SetParent(value, true); }
+        public Transform parent => parentTr;
         public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)

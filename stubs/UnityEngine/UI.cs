@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         internal readonly List<TCall> Persistent = new List<TCall>();
         private readonly List<TCall> _runtime = new List<TCall>();
         public void AddListener(TCall call) => _runtime.Add(call);
-        public void RemoveListener(TCall call) => _runtime.Remove(call);
         public void RemoveAllListeners() => _runtime.Clear();
         // A snapshot, so listeners added or removed while invoking take effect next time.
         protected List<TCall> Calls() { var all = new List<TCall>(Persistent); all.AddRange(_runtime); return all; }
@@ -41,7 +40,6 @@ namespace UnityEditor.Events
     public static class UnityEventTools
     {
         public static void AddPersistentListener(UnityEvent ev, UnityAction call) => ev.Persistent.Add(call);
-        public static void AddPersistentListener<T0>(UnityEvent<T0> ev, UnityAction<T0> call) => ev.Persistent.Add(call);
     }
 }
 
