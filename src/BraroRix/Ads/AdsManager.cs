@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using Services.Utilities;
 
 namespace BraroRix.Ads
 {
@@ -9,14 +10,12 @@ namespace BraroRix.Ads
     /// RewardAdsIds holds one reward placement per ShowingPlace, in enum order. Kept across scene
     /// loads; a second instance destroys itself.
     /// </summary>
-    public class AdsManager : MonoBehaviour
+    public class AdsManager : SingletonPersistent<AdsManager>
     {
         #region Variables
 
         public UnityAdsData UnityAds;
         public bool TestMode;
-
-        private static AdsManager _instance;
 
         public event Action AdShowed;
         public event Action AdFinished;
@@ -26,21 +25,6 @@ namespace BraroRix.Ads
         public event EventHandler OnRewarded;
 
         #endregion
-
-        /// <summary>
-        /// Set in Awake; asked for earlier (another object's Awake), it is found in the scene.
-        /// </summary>
-        public static AdsManager Instance
-        {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = FindObjectOfType<AdsManager>();
-                }
-                return _instance;
-            }
-        }
 
         public bool IsAdInMenuReady => Advertisement.IsReady(GetRewardPlacement(ShowingPlace.Store));
 
@@ -52,15 +36,13 @@ namespace BraroRix.Ads
         /// </summary>
         public bool IsUnityAds => true;
 
-        private void Awake()
+        protected override void Awake()
         {
-            if (_instance != null && _instance != this)
+            base.Awake();
+            if (Instance != this)
             {
-                Destroy(gameObject);
                 return;
             }
-            _instance = this;
-            DontDestroyOnLoad(gameObject);
             Advertisement.Initialize(UnityAds.AppId_Android, TestMode);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using Services.Utilities;
 using Stubs.Billing;
 using UnityEngine;
 
@@ -9,28 +10,24 @@ namespace BraroRix.Purchasing
     /// index; OnPurchase is raised only for a paid purchase, which is then consumed. Kept across
     /// scene loads; a second instance destroys itself.
     /// </summary>
-    public class PurchaseManager : MonoBehaviour
+    public class PurchaseManager : SingletonPersistent<PurchaseManager>
     {
         #region Variables
 
         public string[] ProductIds = { "coins1", "coins2", "coins3", "coins4", "coins5" };
         public float[] Prices = { 0.99f, 2.99f, 4.99f, 9.99f, 29.99f };
 
-        private static PurchaseManager _instance;
-
         public event EventHandler OnPurchase;
 
         #endregion
 
-        private void Awake()
+        protected override void Awake()
         {
-            if (_instance != null && _instance != this)
+            base.Awake();
+            if (Instance != this)
             {
-                Destroy(gameObject);
                 return;
             }
-            _instance = this;
-            DontDestroyOnLoad(gameObject);
             for (int i = 0; i < ProductIds.Length; i++)
             {
                 Store.AddProduct(ProductIds[i], (decimal)Prices[i]);
