@@ -1,11 +1,12 @@
 // Stand-in for the game engine's player loop, driven by the host: Engine.Step/Run/Shutdown, the
-// object lifecycle (messages, activation, deferred destroy), the main-thread SynchronizationContext,
-// and Time (fixed 1/60 s frames).
+// object lifecycle (messages, activation, deferred destroy), the main-thread SynchronizationContext and
+// task scheduler (await and ContinueWith come back to the main thread), and Time (fixed 1/60 s frames).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -21,12 +22,22 @@ namespace UnityEngine
         private static readonly List<(Object obj, double due)> doomed = new List<(Object, double)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly MainThreadContext context = new MainThreadContext();
+        private static TaskScheduler scheduler;
         internal static int mainThread;
 
-        /// <summary>Runs one frame of 1/60 s.</summary>
+        /// <summary>Runs one frame of 1/60 s. The frame runs as a task of the main-thread scheduler, so a
+        /// continuation the game schedules with ContinueWith runs on the main thread at the next frame.</summary>
         public static void Step()
         {
             InstallContext();
+            scheduler ??= TaskScheduler.FromCurrentSynchronizationContext();
+            var task = new Task(Frame);
+            task.RunSynchronously(scheduler);
+            task.GetAwaiter().GetResult();
+        }
+
+        private static void Frame()
+        {
             frame++;
             Time.deltaTime = FrameTime * Time.timeScale;
             time += Time.deltaTime;
