@@ -269,9 +269,7 @@ static class GameScene
     {
         var manager = UiObj("PopupInGameManager", canvas).AddComponent<PopupInGameManager>();
         manager.ThisSession = session;
-        manager.Background = UiObj("InGamePopupBackground", manager.transform, false);
-        manager.Background.AddComponent<Image>().color = new Color(0, 0, 0, 0.6f);
-        On(manager.Background.AddComponent<Button>(), manager.HideViaBg);
+        manager.Background = Backdrop("InGamePopupBackground", manager.transform, manager.HideViaBg);
 
         var save = Popup("SavePopUp", manager.transform);
         manager.SavePopup = save;

@@ -36,17 +36,14 @@ static class MenuScene
         var tabs = UiObj("Tabs", safe).AddComponent<UIManager>();
         tabs.HidedColor = new Color(1, 1, 1, 0.5f);
         var popups = UiObj("Popups", safe).AddComponent<PopupManager>();
-        popups.Background = UiObj("PopupBackground", popups.transform, false);
-        popups.Background.AddComponent<Image>().color = new Color(0, 0, 0, 0.6f);
+        Action close = () => { popups.HidePopUp(); tabs.Hide(); };
+        popups.Background = Backdrop("PopupBackground", popups.transform, close);
 
         var shop = Popup("StorePopup", popups.transform);
         var skins = Popup("GaragePopup", popups.transform);
         var leaders = Popup("LeaderboardPopup", popups.transform);
         var settings = Popup("SettingsPopup", popups.transform);
         var others = Popup("OtherGamesPopup", popups.transform);
-
-        Action close = () => { popups.HidePopUp(); tabs.Hide(); };
-        On(popups.Background.AddComponent<Button>(), close);
 
         // Each tab highlights itself and opens its popup; pressing it again closes the popup.
         Button Tab(string name, ButtonType type, GameObject popup)

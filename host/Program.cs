@@ -57,24 +57,10 @@ static class Program
                 Frames((int)Math.Ceiling(seconds * 60));
                 return;
             case "click":
-                var button = Active<Button>(arg);
-                if (button == null || !button.interactable || !button.isActiveAndEnabled)
-                {
-                    Error("no active interactable button " + arg);
-                    return;
-                }
-                Guard(() => button.onClick.Invoke());
-                Frames(1);
+                Press(Active<Button>(arg), "button " + arg, b => b.onClick.Invoke());
                 return;
             case "toggle":
-                var toggle = Active<Toggle>(arg);
-                if (toggle == null || !toggle.interactable || !toggle.isActiveAndEnabled)
-                {
-                    Error("no active interactable toggle " + arg);
-                    return;
-                }
-                Guard(() => toggle.isOn = !toggle.isOn);
-                Frames(1);
+                Press(Active<Toggle>(arg), "toggle " + arg, t => t.isOn = !t.isOn);
                 return;
             case "swipe":
                 if (arg != "left" && arg != "right")
@@ -141,10 +127,17 @@ static class Program
             if (child.GetComponent<GameObjectEntity>() != null) SeenChunks.Add(child);
     }
 
-    private static void Guard(Action action)
+    /// <summary>Acts on an active, interactable control as a tap does, then runs a frame.</summary>
+    private static void Press<T>(T control, string what, Action<T> action) where T : Selectable
     {
-        try { action(); }
+        if (control == null || !control.interactable || !control.isActiveAndEnabled)
+        {
+            Error("no active interactable " + what);
+            return;
+        }
+        try { action(control); }
         catch (Exception e) { Debug.LogException(e); }
+        Frames(1);
     }
 
     private static void Error(string message) => Console.WriteLine("error: " + message);
@@ -174,7 +167,8 @@ static class Program
         var scene = SceneManager.GetActiveScene().name;
         Console.WriteLine("== screen");
         Console.WriteLine("scene: " + scene);
-        foreach (var go in All().Where(g => g.activeInHierarchy))
+        var active = All().Where(g => g.activeInHierarchy).ToList();
+        foreach (var go in active)
         {
             var text = go.GetComponent<Text>();
             if (text != null && !string.IsNullOrEmpty(text.text))
@@ -184,9 +178,9 @@ static class Program
         foreach (var popup in Ui.Popups.Where(p => p.activeInHierarchy))
             Console.WriteLine("popup: " + popup.name);
         // Leaderboard rows in order: rank | name | score, and "| you" on the highlighted one.
-        foreach (var row in All().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<UI.FriendUI>()).Where(r => r != null))
+        foreach (var row in active.Select(g => g.GetComponent<UI.FriendUI>()).Where(r => r != null))
             Console.WriteLine("row: " + row.Id.text + " | " + row.Name.text + " | " + row.Score.text + (row.Background.color == row.Selected ? " | you" : ""));
-        MenuAndCanvas();
+        MenuAndCanvas(active);
         if (scene == "Game")
         {
             var player = UnityEngine.Object.FindObjectOfType<PlayerController>();
@@ -216,7 +210,7 @@ static class Program
     /// alphas: shop, garage, leaderboard, settings, more games), and how the canvas is fitted (the
     /// scaler's match, the safe area's anchors min x y max x y, how many texts shrink to fit).
     /// </summary>
-    private static void MenuAndCanvas()
+    private static void MenuAndCanvas(List<GameObject> active)
     {
         string N(float f) => f.ToString("0.###", CultureInfo.InvariantCulture);
         var menu = UnityEngine.Object.FindObjectOfType<UIMainMenu>();
@@ -228,7 +222,7 @@ static class Program
         var scaler = UnityEngine.Object.FindObjectOfType<CanvasScaler>();
         if (scaler == null) return;
         var safe = UnityEngine.Object.FindObjectOfType<CanvasHelper>()?.SaveAreaTransform;
-        var fit = All().Count(g => g.activeInHierarchy && g.GetComponent<Text>() is Text t && t.resizeTextForBestFit);
+        var fit = active.Count(g => g.GetComponent<Text>() is Text t && t.resizeTextForBestFit);
         Console.WriteLine("canvas: match " + N(scaler.matchWidthOrHeight) + (safe == null ? "" : ", safe area "
             + string.Join(" ", new[] { safe.anchorMin.x, safe.anchorMin.y, safe.anchorMax.x, safe.anchorMax.y }.Select(N))) + ", best fit " + fit);
     }

@@ -50,6 +50,15 @@ static class Ui
         return go;
     }
 
+    /// <summary>The dimmed, inactive background behind popups; a tap on it runs <paramref name="onTap"/>.</summary>
+    public static GameObject Backdrop(string name, Transform parent, Action onTap)
+    {
+        var go = UiObj(name, parent, false);
+        go.AddComponent<Image>().color = new Color(0, 0, 0, 0.6f);
+        On(go.AddComponent<Button>(), onTap);
+        return go;
+    }
+
     public static Text Label(string name, Transform parent, string text = "", string key = null)
     {
         var t = UiObj(name, parent).AddComponent<Text>();

@@ -26,6 +26,13 @@ namespace Tests
             return this;
         }
 
+        /// <summary>What the device keeps in PlayerPrefs before the start (an existing player).</summary>
+        public GameRun SavedPrefs(string json)
+        {
+            File.WriteAllText(Path.Combine(Data, "playerprefs.json"), json);
+            return this;
+        }
+
         private int? _seed;
 
         /// <summary>The engine's random seed (GAME_SEED) for a run that needs another layout.</summary>
@@ -49,14 +56,14 @@ namespace Tests
             info.Environment["GAME_DATA"] = Data;
             if (_seed != null) info.Environment["GAME_SEED"] = _seed.ToString();
             using var process = Process.Start(info);
+            var output = process.StandardOutput.ReadToEndAsync();
             var error = process.StandardError.ReadToEndAsync();
             foreach (var command in commands.Append("quit"))
                 process.StandardInput.WriteLine(command);
             process.StandardInput.Close();
-            Output = process.StandardOutput.ReadToEnd();
             if (!process.WaitForExit(180000))
                 process.Kill(true);
-            Output += error.Result;
+            Output = output.Result + error.Result;
             return Output;
         }
 
@@ -66,8 +73,11 @@ namespace Tests
         public string[] Screens => Regex.Matches(Output, @"== screen\n(.*?)\n==", RegexOptions.Singleline)
             .Select(m => m.Groups[1].Value).ToArray();
 
-        public static string Value(string screen, string key) =>
-            Regex.Match(screen, "^" + Regex.Escape(key) + ": (.*)$", RegexOptions.Multiline).Groups[1].Value.Trim();
+        public static string Value(string screen, string key) => Values(screen, key).FirstOrDefault() ?? "";
+
+        /// <summary>Every line of a screen block with this key, in order (popups, leaderboard rows).</summary>
+        public static string[] Values(string screen, string key) =>
+            Regex.Matches(screen, "^" + Regex.Escape(key) + ": (.*)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value.Trim()).ToArray();
 
         public string Text(string name) => Value(Screen, "text " + name);
 
@@ -76,6 +86,9 @@ namespace Tests
         public JsonNode Prefs => Json("playerprefs.json");
 
         public JsonNode Database => Json("database.json");
+
+        /// <summary>The player's profile as the device keeps it.</summary>
+        public JsonNode Profile => JsonNode.Parse((string)Prefs["PlayerData"]);
 
         private JsonNode Json(string file)
         {

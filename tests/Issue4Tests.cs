@@ -19,8 +19,6 @@ namespace Tests
         static string FirebaseId(string account) =>
             Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes("playgames.google.com:authcode-" + account)), 0, 8).ToLowerInvariant();
 
-        static JsonNode Profile(GameRun run) => JsonNode.Parse((string)run.Prefs["PlayerData"]);
-
         static JsonNode User(GameRun run) => run.Database?["Users"]?[AnnId];
 
         static void EditUser(GameRun run, Action<JsonNode> edit)
@@ -39,7 +37,7 @@ namespace Tests
             run.Play();
             Assert.Contains("---> Offline: True", run.Output);
             Assert.Equal("Menu", run.Scene);
-            var profile = Profile(run);
+            var profile = run.Profile;
             var id = (string)profile["UserId"];
             Assert.True(Guid.TryParse(id, out _));
             Assert.StartsWith("Player", (string)profile["UserName"]);
@@ -52,7 +50,7 @@ namespace Tests
             run.Device("{}").Play();
             Assert.Contains("---> Offline: True", run.Output);
             Assert.Equal("Menu", run.Scene);
-            Assert.Equal(id, (string)Profile(run)["UserId"]);
+            Assert.Equal(id, (string)run.Profile["UserId"]);
             Assert.Null(run.Database);
         }
 
@@ -66,7 +64,7 @@ namespace Tests
             Assert.Equal("Menu", run.Scene);
             Assert.Equal(AnnId, (string)User(run)["UserId"]);
             Assert.Equal("Ann", (string)User(run)["UserName"]);
-            Assert.Equal(AnnId, (string)Profile(run)["UserId"]);
+            Assert.Equal(AnnId, (string)run.Profile["UserId"]);
             Assert.Equal(DateTime.Now.Date.AddDays(3), DateTime.Parse((string)run.Prefs["AvaliableAds"]));
         }
 
@@ -80,17 +78,17 @@ namespace Tests
             cloud.Play();
             Assert.Contains("Case code: 2", cloud.Output);
             Assert.Equal("321", cloud.Text("Coins"));
-            Assert.Equal(321, (int)Profile(cloud)["Coins"]);
+            Assert.Equal(321, (int)cloud.Profile["Coins"]);
 
             // A profile made offline, then an online start: no cloud copy, the device copy goes on.
             var device = new GameRun().Device("{ \"network\": false, " + Ann + " }");
             device.Play();
-            var id = (string)Profile(device)["UserId"];
+            var id = (string)device.Profile["UserId"];
             device.Device("{" + Ann + "}").Play();
             Assert.Contains("Signed in. User: " + AnnId, device.Output);
             Assert.Contains("Case code: 2", device.Output);
             Assert.Equal("Menu", device.Scene);
-            Assert.Equal(id, (string)Profile(device)["UserId"]);
+            Assert.Equal(id, (string)device.Profile["UserId"]);
             Assert.Null(User(device));
         }
 
@@ -99,7 +97,7 @@ namespace Tests
         {
             var local = new GameRun().Device("{" + Ann + "}");
             local.Play("click SkinsTab"); // the garage cache is made
-            var deviceTime = (string)Profile(local)["LastSaveTime"];
+            var deviceTime = (string)local.Profile["LastSaveTime"];
             EditUser(local, u =>
             {
                 u["Coins"] = 777;
@@ -130,7 +128,7 @@ namespace Tests
             cloud.Play("click ChooseCloud", "wait 1", "click SkinsTab");
             Assert.Equal("777", cloud.Text("Coins"));
             Assert.Equal("2", cloud.Text("CarsInCollection"));
-            Assert.Equal(777, (int)Profile(cloud)["Coins"]);
+            Assert.Equal(777, (int)cloud.Profile["Coins"]);
             var garage = JsonNode.Parse((string)cloud.Prefs["StoreSetup"]);
             Assert.Equal(new[] { 1, 2, 0 }, garage["Data"].AsArray().Select(c => (int)c["State"]));
         }
@@ -152,7 +150,7 @@ namespace Tests
             Assert.Contains("Is Connected: True", run.Output);
             Assert.Equal("Menu", run.Scene);
             Assert.Equal("fb-9", (string)User(run)["FacebookId"]);
-            Assert.Equal("fb-9", (string)Profile(run)["FacebookId"]);
+            Assert.Equal("fb-9", (string)run.Profile["FacebookId"]);
         }
 
         [Fact]
@@ -162,7 +160,7 @@ namespace Tests
             run.Play("push", "wait 0.1", "click SettingsTab", "toggle NotificationsToggle", "toggle NotificationsToggle");
             var messaging = JsonNode.Parse(File.ReadAllText(Path.Combine(run.Data, "messaging.json")));
             Assert.Equal((string)messaging["token"], (string)User(run)["Token"]);
-            Assert.Equal(20, (int)Profile(run)["Coins"]);
+            Assert.Equal(20, (int)run.Profile["Coins"]);
             var subscribe = run.Output.IndexOf("[Messaging] subscribe /topics/en\n");
             var unsubscribe = run.Output.IndexOf("[Messaging] unsubscribe /topics/en\n");
             Assert.InRange(subscribe, 0, unsubscribe);
@@ -220,8 +218,7 @@ namespace Tests
             run.Play("click SkinsTab");
             var prefs = run.Prefs;
             prefs["Car1_Price"] = 1;
-            File.WriteAllText(Path.Combine(run.Data, "playerprefs.json"), prefs.ToJsonString());
-            run.Play("click SkinsTab");
+            run.SavedPrefs(prefs.ToJsonString()).Play("click SkinsTab");
             Assert.Equal(1, (int)run.Prefs["Car1_Price"]);
             Assert.Equal("1500", run.Text("Car2Price"));
 
@@ -250,7 +247,7 @@ namespace Tests
             Assert.Equal("3000", run.Text("Coins"));
             Assert.Contains("[PlayGames] achievement cars_2 100\n", run.Output);
             Assert.DoesNotContain("achievement cars_1", run.Output);
-            var cars2 = Profile(run)["Achievements"][12];
+            var cars2 = run.Profile["Achievements"][12];
             Assert.Equal(2, (int)cars2["CurrentValue"]);
             Assert.True((bool)cars2["Completed"]);
         }

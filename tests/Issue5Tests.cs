@@ -10,16 +10,11 @@ namespace Tests
     public class Issue5Tests
     {
         /// <summary>A run whose device already keeps this profile (an offline player).</summary>
-        private static GameRun Kept(string profile)
-        {
-            var run = new GameRun();
-            File.WriteAllText(Path.Combine(run.Data, "playerprefs.json"), new JsonObject { ["PlayerData"] = profile }.ToJsonString());
-            return run;
-        }
+        private static GameRun Kept(string profile) => new GameRun().SavedPrefs(new JsonObject { ["PlayerData"] = profile }.ToJsonString());
 
         private static string Menu(string screen) => GameRun.Value(screen, "menu");
 
-        private static string Popups(string screen) => string.Join(",", screen.Split('\n').Where(l => l.StartsWith("popup: ")).Select(l => l[7..]));
+        private static string Popups(string screen) => string.Join(",", GameRun.Values(screen, "popup"));
 
         [Fact]
         public void MainMenuShowsTheProfileAndEachTabOpensOnePopupThatItClosesAgain()
@@ -51,7 +46,7 @@ namespace Tests
             run.Play();
             var db = run.Database;
             db["Users"].AsObject().Single().Value["Coins"] = 2500;
-            File.WriteAllText(Path.Combine(run.Data, "database.json"), db.ToJsonString());
+            run.Cloud(db.ToJsonString());
 
             run.Play("click SkinsTab", "click Car2", "click Car3", "wait 2.5", "click Car3", "wait 2.5", "click Car1");
             var s = run.Screens;
@@ -66,11 +61,9 @@ namespace Tests
             Assert.StartsWith("car 1400x600", Menu(s[6]));
             Assert.Contains("[PlayGames] achievement cars_2 100", run.Output);
             Assert.StartsWith("car 640x360", Menu(run.Screen));
-            Assert.Equal("[2,1,1]", Profile(run)["Cars"].ToJsonString());
-            Assert.Equal(1000, (int)Profile(run)["Coins"]);
+            Assert.Equal("[2,1,1]", run.Profile["Cars"].ToJsonString());
+            Assert.Equal(1000, (int)run.Profile["Coins"]);
         }
-
-        private static JsonNode Profile(GameRun run) => JsonNode.Parse((string)run.Prefs["PlayerData"]);
 
         [Fact]
         public void CoinStoreShowsLocalPricesLeavesUnpaidPacksUnpaidAndPaysTheAdReward()
@@ -85,7 +78,7 @@ namespace Tests
             Assert.Equal("0", GameRun.Value(s[2], "text Coins"));
             Assert.Contains("[Billing] restore: 0 purchases", run.Output);
             Assert.Equal("7", run.Text("Coins"));
-            Assert.Equal(7, (int)Profile(run)["Coins"]);
+            Assert.Equal(7, (int)run.Profile["Coins"]);
         }
 
         [Fact]
@@ -98,7 +91,7 @@ namespace Tests
             Assert.Contains("[Application] OpenURL market://details?id=com.example.app", run.Output);
             Assert.Equal("Connect Facebook", GameRun.Value(run.Screens[^2], "text ConnectFacebookLabel"));
             Assert.Equal("", run.Text("ConnectFacebookLabel"));
-            Assert.Equal("fb-1", (string)Profile(run)["FacebookId"]);
+            Assert.Equal("fb-1", (string)run.Profile["FacebookId"]);
             Assert.Equal((0, 0), ((int)run.Prefs["Sound"], (int)run.Prefs["Music"]));
 
             run.Play("click SettingsTab");

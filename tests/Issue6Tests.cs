@@ -30,17 +30,17 @@ namespace Tests
             };
             var prefs = new JsonObject { ["PlayerData"] = profile.ToJsonString() };
             if (ads != null) prefs["AvaliableAds"] = ads;
-            File.WriteAllText(Path.Combine(run.Data, "playerprefs.json"), prefs.ToJsonString());
-            return run;
+            return run.SavedPrefs(prefs.ToJsonString());
         }
-
-        private static JsonNode Profile(GameRun run) => JsonNode.Parse((string)run.Prefs["PlayerData"]);
 
         private static string V(string screen, string key) => GameRun.Value(screen, key);
 
         private static long Score(string screen) => long.Parse(V(screen, "text Score"));
 
         private static double Number(string text) => double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+
+        /// <summary>The one popup open on a screen.</summary>
+        private static string Popup(string screen) => Assert.Single(GameRun.Values(screen, "popup"));
 
         private static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
@@ -73,7 +73,7 @@ namespace Tests
             run.Play("click PlayButton", "wait 9", "click ReviveButton", "wait 4", "click ReviveButton", "click FreeReviveButton",
                 "wait 2.5", "wait 4", "wait 6");
             var s = run.Screens;
-            Assert.Equal("popup: SavePopUp", s[2].Split('\n').Single(l => l.StartsWith("popup")));
+            Assert.Equal("SavePopUp", Popup(s[2]));
             Assert.Contains("car hidden", V(s[2], "run"));
             Assert.Contains("plays Crash", run.Output);
             Assert.Equal("5!", V(s[2], "text ReviveTimer"));
@@ -93,13 +93,14 @@ namespace Tests
             Assert.Equal("", V(s[8], "text FreeReviveButtonLabel"));
             var score = V(s[9], "text FinalScore");
             Assert.Equal(V(s[9], "text Coins"), V(s[9], "text TotalCoins"));
-            Assert.Equal(long.Parse(score), (long)Profile(run)["HighScore"]);
-            Assert.Equal(int.Parse(V(s[9], "text Coins")), (int)Profile(run)["Coins"]);
+            Assert.Equal(long.Parse(score), (long)run.Profile["HighScore"]);
+            Assert.Equal(int.Parse(V(s[9], "text Coins")), (int)run.Profile["Coins"]);
             Assert.Equal(long.Parse(score), (long)run.Database["Users"]["u-6"]["HighScore"]);
             Assert.Equal(score, (string)run.Database["LeaderBoard"]["Ann"]["HighScore"]);
             // Friends without a score rank below with 0.
-            Assert.Equal(new[] { "row: 1 | Bob | 400", $"row: 2 | Ann | {score} | you" }, s[9].Split('\n').Where(l => l.StartsWith("row:")).Take(2));
-            Assert.Equal(4, Count(s[9], "row:"));
+            var rows = GameRun.Values(s[9], "row");
+            Assert.Equal(new[] { "1 | Bob | 400", $"2 | Ann | {score} | you" }, rows.Take(2));
+            Assert.Equal(4, rows.Length);
         }
 
         [Fact]
@@ -206,10 +207,10 @@ namespace Tests
             var run = Kept(50, 300);
             run.Play("click PlayButton", "wait 15", "click RestartButton", "wait 30", "click MenuButton");
             var s = run.Screens;
-            Assert.Equal("popup: ScorePopup", s[2].Split('\n').Single(l => l.StartsWith("popup")));
+            Assert.Equal("ScorePopup", Popup(s[2]));
             Assert.Equal("Game", V(s[3], "scene"));
             Assert.DoesNotContain("popup:", s[3]);
-            Assert.Equal("popup: ScorePopup", s[4].Split('\n').Single(l => l.StartsWith("popup")));
+            Assert.Equal("ScorePopup", Popup(s[4]));
             // The second run's score, above the first's, is the high score the menu shows.
             Assert.True(long.Parse(V(s[4], "text FinalScore")) > long.Parse(V(s[2], "text FinalScore")));
             Assert.Equal(("Menu", V(s[4], "text FinalScore")), (V(s[5], "scene"), V(s[5], "text HighScore")));
@@ -229,11 +230,11 @@ namespace Tests
             run.Play(new[] { "click PlayButton", "wait 9" }.Concat(Enumerable.Repeat(new[] { "click ReviveButton", "wait 4" }, 10).SelectMany(c => c)).ToArray());
             var s = run.Screens;
             Assert.Equal("25600", V(s[^3], "text RevivePrice"));
-            Assert.Equal("popup: ScorePopup", s[^1].Split('\n').Single(l => l.StartsWith("popup")));
+            Assert.Equal("ScorePopup", Popup(s[^1]));
             Assert.Contains("game_over", run.Output);
-            Assert.Equal(long.Parse(V(s[^1], "text FinalScore")), (long)Profile(run)["HighScore"]);
-            Assert.Equal(int.Parse(V(s[^1], "text TotalCoins")), (int)Profile(run)["Coins"]);
-            Assert.True((int)Profile(run)["Coins"] < 60000 - 51150 + 1000);
+            Assert.Equal(long.Parse(V(s[^1], "text FinalScore")), (long)run.Profile["HighScore"]);
+            Assert.Equal(int.Parse(V(s[^1], "text TotalCoins")), (int)run.Profile["Coins"]);
+            Assert.True((int)run.Profile["Coins"] < 60000 - 51150 + 1000);
         }
 
         [Fact]

@@ -19,8 +19,7 @@ namespace Tests
         private static string Board(params string[] entries) => "{\"LeaderBoard\": {" + string.Join(", ", entries) + "}}";
 
         /// <summary>The leaderboard rows of a screen block, in order: "rank | name | score[ | you]".</summary>
-        private static string[] Rows(string screen) =>
-            Regex.Matches(screen, "^row: (.*)$", RegexOptions.Multiline).Select(m => m.Groups[1].Value.Trim()).ToArray();
+        private static string[] Rows(string screen) => GameRun.Values(screen, "row");
 
         [Fact]
         public void LeaderboardIsRankedByHighScoreShortensScoresAndIsReadAgainOnlyWhenTheCacheIsOld()
@@ -93,7 +92,7 @@ namespace Tests
             Assert.Single(Regex.Matches(run.Output, @"\[PlayGames\] achievement cars_1 100\n"));
             Assert.Contains("[PlayGames] achievement cars_2 50", run.Output);
 
-            var profile = JsonNode.Parse((string)run.Prefs["PlayerData"]);
+            var profile = run.Profile;
             var cloud = run.Database["Users"][(string)profile["UserId"]];
             foreach (var saved in new[] { profile, cloud })
             {

@@ -82,9 +82,7 @@ namespace Facebook.Unity
             }
             else if (get && parts[0] == "/me/picture")
             {
-                var size = (parts.Length > 1 ? parts[1] : "").Split('&').Select(p => p.Split('='))
-                    .Where(p => p.Length == 2 && int.TryParse(p[1], out _)).ToDictionary(p => p[0], p => int.Parse(p[1]));
-                result.Texture = new Texture2D(size.GetValueOrDefault("width", 64), size.GetValueOrDefault("height", 64)) { name = (string)account["name"] };
+                result.Texture = Texture2D.Placeholder(query, (string)account["name"]);
             }
             else result.Error ??= "Unsupported request: " + method + " " + query;
             callback?.Invoke(result);

@@ -79,7 +79,7 @@ namespace Firebase.Auth
                 throw new FirebaseException("The supplied auth credential is malformed or has expired.");
             lock (DataFile.Gate)
             {
-                var links = DataFile.Load("auth.json") as JsonObject ?? new JsonObject();
+                var links = Stubs.Device.Load("auth.json") as JsonObject ?? new JsonObject();
                 var owner = (string)links[credential.Id];
                 if (owner != null && linkTo != null && owner != linkTo)
                     throw new FirebaseException("This credential is already associated with a different user account.");
@@ -87,7 +87,7 @@ namespace Firebase.Auth
                 {
                     var hash = SHA256.HashData(Encoding.UTF8.GetBytes(credential.Id));
                     links[credential.Id] = owner = linkTo ?? Convert.ToHexString(hash, 0, 8).ToLowerInvariant();
-                    DataFile.Save("auth.json", links);
+                    Stubs.Device.Save("auth.json", links);
                 }
                 return owner;
             }

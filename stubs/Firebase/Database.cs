@@ -77,7 +77,7 @@ namespace Firebase.Database
 
         public object GetValue(bool useExportFormat) => Value;
 
-        public string GetRawJsonValue() => _node == null ? null : JsonSerializer.Serialize(Value, Firebase.DataFile.Json);
+        public string GetRawJsonValue() => _node == null ? null : JsonSerializer.Serialize(Value, Stubs.Device.Json);
 
         public DataSnapshot Child(string path)
         {
@@ -104,7 +104,7 @@ namespace Firebase.Database
         {
             lock (Firebase.DataFile.Gate)
             {
-                var node = Firebase.DataFile.Load(File);
+                var node = Stubs.Device.Load(File);
                 foreach (var key in path)
                     node = (node as JsonObject)?[key];
                 return node;
@@ -116,10 +116,10 @@ namespace Firebase.Database
             changes = changes.Select(c => (c.path, Normalize(c.value))).ToArray();
             lock (Firebase.DataFile.Gate)
             {
-                var root = Firebase.DataFile.Load(File);
+                var root = Stubs.Device.Load(File);
                 foreach (var (path, value) in changes)
                     root = Put(root, path, 0, value);
-                Firebase.DataFile.Save(File, root);
+                Stubs.Device.Save(File, root);
             }
             return Task.CompletedTask;
         }

@@ -1,12 +1,12 @@
 // Stand-in for Firebase Cloud Messaging (Firebase.Messaging). The device's push token is made once per
 // data folder and kept, with the subscribed topics, in messaging.json ({"token": ..., "topics": [...]}).
-// A handler added to TokenReceived gets the token on the next engine frame (posted to the main thread's
-// SynchronizationContext). Host-facing: DeliverMessage(data) raises MessageReceived, as a push would.
+// A handler added to TokenReceived gets the token on the next engine frame (Engine.NextFrame, through
+// the main thread's SynchronizationContext). Host-facing: DeliverMessage(data) raises MessageReceived,
+// as a push would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -42,12 +42,12 @@ namespace Firebase.Messaging
             add
             {
                 _tokenReceived += value;
-                (SynchronizationContext.Current ?? new SynchronizationContext()).Post(_ =>
+                Engine.NextFrame(() =>
                 {
                     var subscribed = _tokenReceived?.GetInvocationList().Contains(value) ?? false;
                     if (subscribed && TokenRegistrationOnInitEnabled)
                         value(null, new TokenReceivedEventArgs(Change(state => (string)(state["token"] ??= Guid.NewGuid().ToString("N")))));
-                }, null);
+                });
             }
             remove { _tokenReceived -= value; }
         }
@@ -85,9 +85,9 @@ namespace Firebase.Messaging
         {
             lock (DataFile.Gate)
             {
-                var state = DataFile.Load("messaging.json") as JsonObject ?? new JsonObject();
+                var state = Stubs.Device.Load("messaging.json") as JsonObject ?? new JsonObject();
                 var result = change(state);
-                DataFile.Save("messaging.json", state);
+                Stubs.Device.Save("messaging.json", state);
                 return result;
             }
         }

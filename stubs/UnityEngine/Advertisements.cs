@@ -1,10 +1,9 @@
 // Stand-in for the Unity Ads SDK (UnityEngine.Advertisements). Initialize marks the network set up
 // for a game id; a placement is ready when the network is initialized and the device is online
 // (Stubs.Device.NetworkReachable). Show logs "[Ads] show <placement>" and reports Finished two
-// seconds of real frames later (120 frames, counted through the engine's main-thread
-// SynchronizationContext, so a paused game still sees the ad end), or Failed at once when not ready.
+// seconds of real frames later (120 frames, counted through the engine's main-thread context
+// (Engine.NextFrame), so a paused game still sees the ad end), or Failed at once when not ready.
 using System;
-using System.Threading;
 
 namespace UnityEngine.Advertisements
 {
@@ -44,20 +43,14 @@ namespace UnityEngine.Advertisements
                 return;
             }
             Debug.Log("[Ads] show " + placementId);
-            var context = SynchronizationContext.Current;
-            if (context == null)
-            {
-                report(ShowResult.Finished);
-                return;
-            }
             var frames = ShowFrames;
-            SendOrPostCallback tick = null;
-            tick = _ =>
+            Action tick = null;
+            tick = () =>
             {
-                if (--frames > 0) context.Post(tick, null);
+                if (--frames > 0) Engine.NextFrame(tick);
                 else report(ShowResult.Finished);
             };
-            context.Post(tick, null);
+            Engine.NextFrame(tick);
         }
     }
 }

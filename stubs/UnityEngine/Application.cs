@@ -1,7 +1,6 @@
 // Stand-in for the game engine's Application (network state and system language from the device
 // settings, frame-rate wish, opening a link: logged as `[Application] OpenURL <url>`).
 using System;
-using System.Threading;
 
 namespace UnityEngine
 {
@@ -30,21 +29,5 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) => Console.WriteLine("[Application] OpenURL " + url);
-    }
-
-    /// <summary>Work for the start of the next frame, through the engine's main-thread context.</summary>
-    internal static class Later
-    {
-        private static SynchronizationContext _engine;
-
-        internal static void NextFrame(Action work)
-        {
-            if (_engine == null || Environment.CurrentManagedThreadId == Engine.mainThread)
-            {
-                Engine.InstallContext();
-                _engine = SynchronizationContext.Current;
-            }
-            _engine.Post(_ => work(), null);
-        }
     }
 }

@@ -23,13 +23,12 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static readonly MainThreadContext context = new MainThreadContext();
         private static TaskScheduler scheduler;
-        internal static int mainThread;
 
         /// <summary>Runs one frame of 1/60 s. The frame runs as a task of the main-thread scheduler, so a
         /// continuation the game schedules with ContinueWith runs on the main thread at the next frame.</summary>
         public static void Step()
         {
-            InstallContext();
+            SynchronizationContext.SetSynchronizationContext(context);
             scheduler ??= TaskScheduler.FromCurrentSynchronizationContext();
             var task = new Task(Frame);
             task.RunSynchronously(scheduler);
@@ -100,11 +99,8 @@ namespace UnityEngine
             Random.Reset();
         }
 
-        internal static void InstallContext()
-        {
-            mainThread = Environment.CurrentManagedThreadId;
-            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
-        }
+        /// <summary>Work for the start of the next frame, through the main-thread context.</summary>
+        internal static void NextFrame(Action work) => context.Post(_ => work(), null);
 
         internal static void Send(Component c, string message, object arg = null)
         {
@@ -161,11 +157,7 @@ namespace UnityEngine
             foreach (var c in g.components.ToArray())
             {
                 if (c is MonoBehaviour mb) Coroutines.StopAll(mb);
-                if (c is Behaviour b && b.enableSent)
-                {
-                    b.enableSent = false;
-                    Send(b, "OnDisable");
-                }
+                if (c is Behaviour b) Disable(b);
             }
             foreach (var ch in g.tr.children.ToArray()) if (ch.go.selfActive) DisableTree(ch.go);
         }
@@ -191,11 +183,15 @@ namespace UnityEngine
             b.enabledField = value;
             if (b.destroyed || !Object.Alive(b.go)) return;
             if (value && b.go.activeInHierarchy && (b.awoken || !building)) Wake(b);
-            else if (!value && b.enableSent)
-            {
-                b.enableSent = false;
-                Send(b, "OnDisable");
-            }
+            else if (!value) Disable(b);
+        }
+
+        // OnDisable for a Behaviour that has had OnEnable.
+        private static void Disable(Behaviour b)
+        {
+            if (!b.enableSent) return;
+            b.enableSent = false;
+            Send(b, "OnDisable");
         }
 
         internal static void Destroy(Object obj, float t)
@@ -232,7 +228,7 @@ namespace UnityEngine
                 if (c is Behaviour b)
                 {
                     if (b is MonoBehaviour mb) Coroutines.StopAll(mb);
-                    if (b.enableSent) { b.enableSent = false; Send(b, "OnDisable"); }
+                    Disable(b);
                     if (b.awoken) Send(b, "OnDestroy");
                 }
                 c.go.components.Remove(c);
@@ -275,14 +271,6 @@ namespace UnityEngine
             private readonly ConcurrentQueue<(SendOrPostCallback, object)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
 
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Environment.CurrentManagedThreadId == mainThread) { d(state); return; }
-                using var done = new ManualResetEventSlim();
-                Post(_ => { try { d(state); } finally { done.Set(); } }, null);
-                done.Wait();
-            }
 
             public override SynchronizationContext CreateCopy() => this;
 

@@ -23,7 +23,7 @@ namespace Unity.Entities
             if (!layouts.TryGetValue(typeof(T), out var fields))
                 layouts[typeof(T)] = fields = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var found = new List<T>();
-            foreach (var g in Engine.objects.ToArray())
+            foreach (var g in Engine.objects)
             {
                 if (g.destroyed || !g.activeInHierarchy || !(g.GetComponent<GameObjectEntity>() is GameObjectEntity e) || !e.isActiveAndEnabled) continue;
                 object entity = new T();

@@ -2,7 +2,6 @@
 // game makes: a request completes on the next frame with a placeholder Texture2D named after the url
 // (size from the url's width=/height=, else 64x64); with no network (device.json) it fails: no content.
 using System;
-using System.Text.RegularExpressions;
 
 namespace UnityEngine.Networking
 {
@@ -18,21 +17,15 @@ namespace UnityEngine.Networking
         {
             if (_operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent");
             _operation = new UnityWebRequestAsyncOperation();
-            Later.NextFrame(Complete);
+            Engine.NextFrame(Complete);
             return _operation;
         }
 
         private void Complete()
         {
             if (Stubs.Device.NetworkReachable)
-                Texture = new Texture2D(Size("width"), Size("height")) { name = url };
+                Texture = Texture2D.Placeholder(url, url);
             _operation.isDone = true;
-        }
-
-        private int Size(string key)
-        {
-            var m = Regex.Match(url, "[?&]" + key + @"=(\d+)");
-            return m.Success ? int.Parse(m.Groups[1].Value) : 64;
         }
 
         public void Dispose() { }

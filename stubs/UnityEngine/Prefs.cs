@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -16,6 +15,7 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
+        private const string File = "playerprefs.json";
         private static readonly object gate = new object();
         private static Dictionary<string, object> values;
 
@@ -25,9 +25,9 @@ namespace UnityEngine
             {
                 if (values != null) return values;
                 values = new Dictionary<string, object>();
-                var file = Stubs.Device.FileOf("playerprefs.json");
-                if (!File.Exists(file)) return values;
-                foreach (var (key, node) in JsonNode.Parse(File.ReadAllText(file)).AsObject())
+                var kept = Stubs.Device.Load(File);
+                if (kept == null) return values;
+                foreach (var (key, node) in kept.AsObject())
                 {
                     var v = node.AsValue();
                     if (v.GetValueKind() == JsonValueKind.String) values[key] = v.GetValue<string>();
@@ -73,7 +73,7 @@ namespace UnityEngine
                 var o = new JsonObject();
                 foreach (var (k, v) in values)
                     o[k] = v is float f ? Float(f) : v is int i ? JsonValue.Create(i) : JsonValue.Create((string)v);
-                File.WriteAllText(Stubs.Device.FileOf("playerprefs.json"), o.ToJsonString(new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
+                Stubs.Device.Save(File, o);
             }
         }
 

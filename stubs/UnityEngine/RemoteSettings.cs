@@ -4,7 +4,6 @@
 // folder: it gives the values before a fetch and when there is no network (then Completed says
 // wasUpdatedFromServer=false, settingsChanged=false); settingsChanged says a fetch differs from it.
 using System;
-using System.IO;
 using System.Text.Json.Nodes;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
     {
         private static Action<bool, bool, int> _completed;
         private static bool _subscribed, _pending;
-        private static int _postedFrame;
         private static JsonObject _values;
 
         public static event Action<bool, bool, int> Completed
@@ -22,10 +20,9 @@ namespace UnityEngine
             remove => _completed -= value;
         }
 
-        private static string KeptFile => Stubs.Device.FileOf("remotesettings.json");
+        private const string KeptFile = "remotesettings.json";
 
-        private static JsonObject Kept =>
-            File.Exists(KeptFile) ? JsonNode.Parse(File.ReadAllText(KeptFile)).AsObject() : new JsonObject();
+        private static JsonObject Kept => Stubs.Device.Load(KeptFile)?.AsObject() ?? new JsonObject();
 
         private static JsonObject Values => _values ??= Kept;
 
@@ -40,10 +37,9 @@ namespace UnityEngine
 
         public static void ForceUpdate()
         {
-            if (_pending && _postedFrame == Engine.frame) return;
+            if (_pending) return;
             _pending = true;
-            _postedFrame = Engine.frame;
-            Later.NextFrame(Fetch);
+            Engine.NextFrame(Fetch);
         }
 
         private static void Fetch()
@@ -56,7 +52,7 @@ namespace UnityEngine
             {
                 var fetched = Stubs.Device.Settings["remoteSettings"]?.DeepClone() as JsonObject ?? new JsonObject();
                 changed = !JsonNode.DeepEquals(fetched, kept);
-                File.WriteAllText(KeptFile, fetched.ToJsonString());
+                Stubs.Device.Save(KeptFile, fetched);
                 _values = fetched;
             }
             else _values = kept;

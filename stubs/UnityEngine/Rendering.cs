@@ -3,6 +3,7 @@
 // The screen comes from device.json "screen" (width, height, safeArea [x, y, w, h]); default 1080x1920.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -69,6 +70,17 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+        /// <summary>A downloaded picture's placeholder, sized by the url's width= and height= (else 64x64).</summary>
+        internal static Texture2D Placeholder(string url, string name)
+        {
+            int size(string key)
+            {
+                var m = Regex.Match(url, "[?&]" + key + @"=(\d+)");
+                return m.Success ? int.Parse(m.Groups[1].Value) : 64;
+            }
+            return new Texture2D(size("width"), size("height")) { name = name };
+        }
     }
 
     public class Sprite : Object

@@ -17,11 +17,7 @@ namespace UnityEngine.SceneManagement
         private static (string name, AsyncOperation op)? pending;
 
         /// <summary>Host side: makes a scene loadable by name and build index.</summary>
-        public static void RegisterScene(string name, int buildIndex, Action build)
-        {
-            Engine.InstallContext();
-            scenes[name] = (buildIndex, build);
-        }
+        public static void RegisterScene(string name, int buildIndex, Action build) => scenes[name] = (buildIndex, build);
 
         public static Scene GetActiveScene() => active;
 

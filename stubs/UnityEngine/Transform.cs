@@ -43,10 +43,13 @@ namespace UnityEngine
         internal Vector3 InverseTransformPoint(Vector3 w)
         {
             var l = Quaternion.Inverse(_lr) * ((parentTr == null ? w : parentTr.InverseTransformPoint(w)) - _lp);
-            return new Vector3(Div(l.x, _ls.x), Div(l.y, _ls.y), Div(l.z, _ls.z));
+            return Div(l, _ls);
         }
 
-        internal static float Div(float a, float b) => b == 0 ? 0 : a / b;
+        // Component by component, 0 where the divisor is 0 (a scale of 0).
+        internal static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
+
+        private static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
@@ -73,7 +76,7 @@ namespace UnityEngine
                 position = wp;
                 rotation = wr;
                 var ps = parent == null ? Vector3.one : parent.lossyScale;
-                _ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+                _ls = Div(ws, ps);
             }
             Engine.HierarchyChanged(go, wasActive);
         }

@@ -36,13 +36,8 @@ namespace BraroRix.Ads
         /// </summary>
         public bool IsUnityAds => true;
 
-        protected override void Awake()
+        protected override void OnInstanceAwake()
         {
-            base.Awake();
-            if (Instance != this)
-            {
-                return;
-            }
             Advertisement.Initialize(UnityAds.AppId_Android, TestMode);
         }
 

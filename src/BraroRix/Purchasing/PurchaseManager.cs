@@ -21,13 +21,8 @@ namespace BraroRix.Purchasing
 
         #endregion
 
-        protected override void Awake()
+        protected override void OnInstanceAwake()
         {
-            base.Awake();
-            if (Instance != this)
-            {
-                return;
-            }
             for (int i = 0; i < ProductIds.Length; i++)
             {
                 Store.AddProduct(ProductIds[i], (decimal)Prices[i]);

@@ -73,6 +73,14 @@ namespace Services.Utilities
             {
                 DontDestroyOnLoad(gameObject);
             }
+            OnInstanceAwake();
+        }
+
+        /// <summary>
+        /// Awake of the instance that is kept; a duplicate that destroys itself never runs it.
+        /// </summary>
+        protected virtual void OnInstanceAwake()
+        {
         }
     }
 }
