@@ -292,7 +292,7 @@ static class GameScene
         score.TotalCoins = Label("TotalCoins", scoreGo.transform);
         score.FriendsUI = row.gameObject;
         score.FriendUIParent = (RectTransform)UiObj("ScoreFriends", scoreGo.transform).transform;
-        score.NoConnection = UiObj("ScoreNoConnection", scoreGo.transform);
+        score.NoConnection = UiObj("ScoreNoConnection", scoreGo.transform, false);
         Label("ScoreNoConnectionLabel", score.NoConnection.transform, "", "no_connection");
         Btn("ScoreConnectFacebook", score.NoConnection.transform, "connect_facebook", score.ConnectFacebook);
         Btn("ScoreInviteFriends", scoreGo.transform, "invite", score.InviteFriends);

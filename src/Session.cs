@@ -145,7 +145,7 @@ public class Session : MonoBehaviour
     {
         AnalyticsEvent.GameOver();
         // Coins are saved at every session end, whether or not a high score is reached.
-        PlayerProfile.Save(PlayerFields.Coins);
+        PlayerProfile.Save(PlayerFields.Coins, true);
         if (CurrentScore > PlayerProfile.Player.HighScore)
         {
             IsHighScoreReached = true;

@@ -1,4 +1,4 @@
-// Issue 3: the start boots to the menu and plays a run.
+// The start boots to the menu and plays a run.
 using Xunit;
 
 namespace Tests

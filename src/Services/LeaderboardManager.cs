@@ -46,10 +46,11 @@ namespace Services
             yield return new WaitUntil(() => _downloaded);
             // The 2-minute window starts even after an empty result.
             _nextCheck = DateTime.UtcNow.AddMinutes(2);
-            // An empty or failed download keeps the previous LeaderBoard.
+            // An empty or failed download keeps the previous LeaderBoard, or an empty one when there was none.
             if (string.IsNullOrEmpty(_currentLeaderBoard))
             {
                 Debug.LogWarning("Empty Leaderboard");
+                LeaderBoard ??= new Dictionary<string, object>();
                 yield break;
             }
             LeaderBoard = Json.Deserialize(_currentLeaderBoard) as Dictionary<string,object>;

@@ -41,19 +41,16 @@ namespace UI
 
         /// <summary>
         /// Shortens large scores to one decimal place, for example 2500000 becomes 2.5M and 1500
-        /// becomes 1.5K. Values of exactly 1000 or 1000000 are returned unchanged because the tests
-        /// use a strict greater-than.
+        /// becomes 1.5K; values below 1000 are shown in full.
         /// </summary>
         private string ConvertText(string input)
         {
             var res = long.Parse(input);
-            // The K test below uses integer division, so values from 1001 to 1999 give 1, which is
-            // not above 1; they are shown in full.
-            if (res/1000000f > 1)
+            if (res/1000000f >= 1)
             {
                 return (res / 1000000f).ToString("F1") + "M";
             }
-            else if (res/1000 > 1)
+            else if (res/1000f >= 1)
             {
                 return (res / 1000f).ToString("F1") + "K";
             }

@@ -246,17 +246,16 @@ namespace Utilities.Achievements
                         return;
                     }
                 }
-                // Only the first delayed call starts the timer; it returns before the remaining
-                // indexes are assigned, and WaitAndPopulate reports the whole group later.
+                // Only the first delayed call starts the timer; every index still takes the value,
+                // and WaitAndPopulate reports the whole group later.
                 if (delay && !_alreadyInDelay)
                 {
                     _alreadyInDelay = true;
                     StartCoroutine(WaitAndPopulate(type));
-                    return;
                 }
                 if (_alreadyInDelay)
                 {
-                    return;
+                    continue;
                 }
                 if (autoPopulate)
                 {

@@ -1,4 +1,4 @@
-// Issue 4: the boot jobs through the start: offline and online start, the save choice, the Facebook-linked
+// The boot jobs through the start: offline and online start, the save choice, the Facebook-linked
 // start, push, remote settings and the achievements of an online profile.
 using System;
 using System.IO;
@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue4Tests
+    public class BootTests
     {
         const string Ann = "\"playGames\": { \"id\": \"g-1\", \"name\": \"Ann\" }";
         static readonly string AnnId = FirebaseId("g-1");

@@ -1,4 +1,4 @@
-// Issue 5 in this process: what the start cannot show (a paid coin pack, the store's fades, an empty
+// The menu jobs in this process: what the start cannot show (a paid coin pack, the store's fades, an empty
 // game link, music after an ad), through the game's own classes. Shares the engine with RulesTests.
 using System;
 using System.Collections.Generic;
@@ -16,9 +16,9 @@ using Billing = Stubs.Billing.Store;
 namespace Tests
 {
     [Collection("InProcess")]
-    public class Issue5InProcessTests : IDisposable
+    public class MenuInProcessTests : IDisposable
     {
-        public Issue5InProcessTests()
+        public MenuInProcessTests()
         {
             Engine.Step(); // the engine's main-thread context for this test's thread
             GameManager.OfflineMode = true;

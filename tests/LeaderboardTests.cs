@@ -1,4 +1,4 @@
-// Issue 7: leaderboard, Facebook friends and achievements, through the start.
+// The leaderboard jobs: leaderboard, Facebook friends and achievements, through the start.
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue7Tests
+    public class LeaderboardTests
     {
         private const string Ann = "\"playGames\": {\"id\": \"g-1\", \"name\": \"Ann\"}";
 
@@ -25,16 +25,28 @@ namespace Tests
         public void LeaderboardIsRankedByHighScoreShortensScoresAndIsReadAgainOnlyWhenTheCacheIsOld()
         {
             var run = new GameRun().Device("{" + Ann + "}")
-                .Cloud(Board(Entry("Bob", 1500), Entry("Cid", 2500000), Entry("Dee", 90), Entry("Eve", 2500)));
+                .Cloud(Board(Entry("Bob", 1500), Entry("Cid", 2500000), Entry("Dee", 90), Entry("Eve", 1000000)));
             run.Play("click PlayButton", "wait 45", "click MenuButton", "click LeaderboardTab");
             var score = (string)run.Database["LeaderBoard"]["Ann"]["HighScore"];
             // The run's high score is in the cloud, but the list read at the start is younger than two minutes.
-            Assert.Equal(new[] { "1 | Cid | 2.5M", "2 | Eve | 2.5K", "3 | Bob | 1500", "4 | Dee | 90", $"... | Ann | {score} | you" },
+            Assert.Equal(new[] { "1 | Cid | 2.5M", "2 | Eve | 1.0M", "3 | Bob | 1.5K", "4 | Dee | 90", $"... | Ann | {score} | you" },
                 Rows(run.Screen));
 
             run.Play("click LeaderboardTab");
-            Assert.Equal(new[] { "1 | Cid | 2.5M", "2 | Eve | 2.5K", "3 | Bob | 1500", $"4 | Ann | {score} | you", "5 | Dee | 90" },
+            Assert.Equal(new[] { "1 | Cid | 2.5M", "2 | Eve | 1.0M", "3 | Bob | 1.5K", $"4 | Ann | {score} | you", "5 | Dee | 90" },
                 Rows(run.Screen));
+        }
+
+        [Fact]
+        public void WithNoLeaderboardInTheCloudOrOfflineThePlayerIsListedAloneUnderDots()
+        {
+            foreach (var device in new[] { "{" + Ann + "}", "{\"network\": false}" })
+            {
+                var run = new GameRun().Device(device);
+                run.Play("click LeaderboardTab");
+                Assert.Equal($"... | {(string)run.Profile["UserName"]} | 0 | you", Assert.Single(Rows(run.Screen)));
+                Assert.DoesNotContain("Exception", run.Output);
+            }
         }
 
         [Fact]
@@ -81,6 +93,19 @@ namespace Tests
             Assert.NotEqual("", run.Text("NoFriends"));
             Assert.Empty(Rows(run.Screen));
             Assert.Equal("", run.Text("NoConnectionLabel"));
+        }
+
+        [Fact]
+        public void EveryTierOfACoinGroupTakesTheValueRunAfterRun()
+        {
+            var run = new GameRun().Device("{" + Ann + "}");
+            run.Play("click PlayButton", "wait 45", "click RestartButton", "wait 45");
+            var first = int.Parse(GameRun.Value(run.Screens[2], "text TotalCoins"));
+            var total = int.Parse(run.Text("TotalCoins"));
+            Assert.True(total > first);
+            Assert.Equal(new[] { total, total, total, total, total - first, total - first, total - first },
+                run.Profile["Achievements"].AsArray().Take(7).Select(a => (int)a["CurrentValue"]));
+            Assert.DoesNotContain("[PlayGames] achievement coins_1000 0\n", run.Output);
         }
 
         [Fact]

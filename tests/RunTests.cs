@@ -1,4 +1,4 @@
-// Issue 6: the run jobs through the start: a run, crash and revive, power-ups, tutorial, opponents,
+// The run jobs through the start: a run, crash and revive, power-ups, tutorial, opponents,
 // restart and menu. The layouts are those of the default seed unless a test names another.
 using System;
 using System.IO;
@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue6Tests
+    public class RunTests
     {
         private const string Online = """
             {"playGames": {"id": "g-6", "name": "Ann"},
@@ -97,10 +97,26 @@ namespace Tests
             Assert.Equal(int.Parse(V(s[9], "text Coins")), (int)run.Profile["Coins"]);
             Assert.Equal(long.Parse(score), (long)run.Database["Users"]["u-6"]["HighScore"]);
             Assert.Equal(score, (string)run.Database["LeaderBoard"]["Ann"]["HighScore"]);
+            Assert.Equal("", V(s[9], "text ScoreNoConnectionLabel"));
             // Friends without a score rank below with 0.
             var rows = GameRun.Values(s[9], "row");
             Assert.Equal(new[] { "1 | Bob | 400", $"2 | Ann | {score} | you" }, rows.Take(2));
             Assert.Equal(4, rows.Length);
+        }
+
+        [Fact]
+        public void OnlineTheRunsCoinsReachTheCloudSoTheNextStartShowsThemWithOrWithoutANewHighScore()
+        {
+            var run = new GameRun().Device("""{"playGames": {"id": "g-10", "name": "Ann"}}""");
+            run.Play("click PlayButton", "wait 45");
+            var (score, coins) = (long.Parse(run.Text("FinalScore")), run.Text("TotalCoins"));
+            run.Play("click PlayButton", "wait 45");
+            Assert.Equal(("Menu", coins), (V(run.Screens[0], "scene"), V(run.Screens[0], "text Coins")));
+            // This run's score is below the first's: no new high score.
+            Assert.True(long.Parse(run.Text("FinalScore")) < score);
+            coins = run.Text("TotalCoins");
+            run.Play();
+            Assert.Equal(("Menu", coins), (run.Scene, run.Text("Coins")));
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Issue 5: the menu jobs through the start: main menu and tabs, garage, coin store, settings, more
+// The menu jobs through the start: main menu and tabs, garage, coin store, settings, more
 // games, texts and screen fitting, audio.
 using System.IO;
 using System.Linq;
@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class Issue5Tests
+    public class MenuTests
     {
         /// <summary>A run whose device already keeps this profile (an offline player).</summary>
         private static GameRun Kept(string profile) => new GameRun().SavedPrefs(new JsonObject { ["PlayerData"] = profile }.ToJsonString());

@@ -1,4 +1,4 @@
-// Issue 7: public calls nothing in the game calls (account links, content assets, the JNI wrapper),
+// Public calls nothing in the game calls (account links, content assets, the JNI wrapper),
 // through the game's classes in this process (RulesTests' data folder and network).
 using System;
 using System.Threading;
@@ -13,7 +13,7 @@ using Xunit;
 namespace Tests
 {
     [Collection("InProcess")]
-    public class Issue7InProcessTests
+    public class AccountLinksContentAssetsAndJniWrapperTests
     {
         private class AnyResult : Result { }
 
@@ -30,8 +30,8 @@ namespace Tests
         {
             var key = Guid.NewGuid().ToString("N");
             var auth = new FirebaseAuthManager();
-            var user = SignInByEmail(auth, "Issue7:" + key);
-            Assert.Equal(user, SignInByEmail(auth, "issue7." + key));
+            var user = SignInByEmail(auth, "Links:" + key);
+            Assert.Equal(user, SignInByEmail(auth, "links." + key));
 
             string linked = null, facebook = null;
             FirebaseAuthManager.Linker.LinkViaGooglePlay("authcode-" + key, u => linked = u.UserId);
