@@ -17,6 +17,13 @@ static class BootScene
         var ads = Obj("AdsManager").AddComponent<AdsManager>();
         // Reward placements in ShowingPlace order: InGame, Store.
         ads.UnityAds = new UnityAdsData("1000001", "1000002", "video", new[] { "rewardedInGame", "rewardedStore" });
+        ads.AdmobAds = ScriptableObject.CreateInstance<AdmobAdsIds>();
+        ads.AdmobAds.ParseData(new AdmobAdsData
+        {
+            AppId_Android = "admob-app-android", AppId_IOS = "admob-app-ios",
+            InterstitialAdsIds_Android = "admob-interstitial-android", InterstitialAdsIds_IOS = "admob-interstitial-ios",
+            RewardAdsIds_Android = "admob-reward-android", RewardAdsIds_IOS = "admob-reward-ios",
+        });
         Obj("PurchaseManager").AddComponent<PurchaseManager>();
         Obj("RemotePlayer").AddComponent<RemotePlayer>();
         BuildAudio();

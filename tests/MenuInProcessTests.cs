@@ -43,7 +43,7 @@ namespace Tests
         private static (StoreController, UIMainMenu) Store()
         {
             new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
-            new GameObject("AdsManager").AddComponent<AdsManager>();
+            Make<AdsManager>(a => a.AdmobAds = ScriptableObject.CreateInstance<AdmobAdsIds>());
             var car = Sprite.Create(new Texture2D(640, 360), new Rect(0, 0, 640, 360), Vector2.zero);
             var menu = Make<UIMainMenu>(m => (m.Coins, m.Score, m.Car, m.Cars) = (Ui<Text>(), Ui<Text>(), Ui<Image>(), new[] { car, car, car }));
             var store = Make<StoreController>(s =>
@@ -63,15 +63,20 @@ namespace Tests
             var achievements = new GameObject("Achievements").AddComponent<AchievementManager>();
             achievements.DefaultDataAndroid = defaults;
             achievements.Init();
+            new GameObject("RemotePlayer").AddComponent<RemotePlayer>();
+            PlayerPrefs.DeleteKey("AvaliableAds");
             var (store, menu) = Store();
             Assert.Equal("$0.99", store.TextData[0].text);
 
             store.BuyProduct(2);
             Assert.Equal(300, PlayerProfile.Player.Coins);
+            Assert.False(PlayerPrefs.HasKey("AvaliableAds"));
 
             Billing.PayNextPurchase();
             store.BuyProduct(2);
             Assert.Equal(800, PlayerProfile.Player.Coins);
+            // No launch ad for the days after a purchase (7 by default).
+            Assert.Equal(DateTime.Now.Date.AddDays(7), DateTime.Parse(PlayerPrefs.GetString("AvaliableAds")));
             Assert.Equal("800", menu.Coins.text);
             var data = achievements.Data;
             Assert.Equal((1, 1, 0, 800), (data[7].CurrentValue, data[9].CurrentValue, data[8].CurrentValue, data[0].CurrentValue));
@@ -118,7 +123,7 @@ namespace Tests
         [Fact]
         public void MusicComesBackAfterAnAdOnlyWhenItIsOn()
         {
-            var ads = Make<AdsManager>(a => a.UnityAds = new UnityAdsData("1", "2", "video", new[] { "inGame", "store" }));
+            var ads = Make<AdsManager>(a => (a.UnityAds, a.AdmobAds) = (new UnityAdsData("1", "2", "video", new[] { "inGame", "store" }), ScriptableObject.CreateInstance<AdmobAdsIds>()));
             AudioSource Source() => new GameObject("Source").AddComponent<AudioSource>();
             var audio = Make<AudioController>(a => (a.ButtonClick, a.MusicSource, a.EffectSource, a.AdditionalEffectSource) = (Source(), Source(), Source(), Source()));
             audio.IsEnableMusic = true;

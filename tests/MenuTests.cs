@@ -82,6 +82,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheAdMobShareOfTheAdsComesFromAdMobAndTheRestFromUnityAdsWithTheSameReward()
+        {
+            foreach (var (share, network, shown) in new[] { (1, "AdMob", "[AdMob] show admob-reward-android"), (0, "UnityAds", "[Ads] show rewardedStore") })
+            {
+                var run = new GameRun().Device($$"""{ "remoteSettings": { "UseAdmob": {{share}} } }""");
+                run.Play("click ShopTab", "click WatchAdButton", "wait 3");
+                Assert.Contains($"ad_offer rewarded=True network={network}\n{shown}\n", run.Output.Replace("[log] ", ""));
+                Assert.Equal("5", run.Text("Coins"));
+            }
+        }
+
+        [Fact]
         public void SettingsMuteAndKeepSoundAndMusicConnectFacebookAndOpenSupportAndTheStorePage()
         {
             var run = new GameRun().Device("""{ "facebook": { "id": "fb-1", "name": "Ann Lee" } }""");

@@ -86,7 +86,8 @@ namespace Tests
             // The next crash asks 100, more than the balance: the button does nothing; the ad revives.
             Assert.Equal("100", V(s[4], "text RevivePrice"));
             Assert.Equal((V(s[4], "text Coins"), "100"), (V(s[5], "text Coins"), V(s[5], "text RevivePrice")));
-            Assert.Contains("[Ads] show rewardedInGame", run.Output);
+            // The process's second ad, after the launch interstitial: AdMob's at the default share of one half.
+            Assert.Contains("[AdMob] show admob-reward-android", run.Output);
             Assert.DoesNotContain("popup:", s[7]);
             // The third asks 200 and no more ads; the countdown's end shows the score.
             Assert.Equal("200", V(s[8], "text RevivePrice"));

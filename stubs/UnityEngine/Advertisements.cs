@@ -2,7 +2,7 @@
 // for a game id; a placement is ready when the network is initialized and the device is online
 // (Stubs.Device.NetworkReachable). Show logs "[Ads] show <placement>" and reports Finished two
 // seconds of real frames later (120 frames, counted through the engine's main-thread context
-// (Engine.NextFrame), so a paused game still sees the ad end), or Failed at once when not ready.
+// (Engine.AfterFrames), so a paused game still sees the ad end), or Failed at once when not ready.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -20,7 +20,7 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        private const int ShowFrames = 120;
+        internal const int ShowFrames = 120;
 
         public static bool isInitialized { get; private set; }
 
@@ -43,14 +43,7 @@ namespace UnityEngine.Advertisements
                 return;
             }
             Debug.Log("[Ads] show " + placementId);
-            var frames = ShowFrames;
-            Action tick = null;
-            tick = () =>
-            {
-                if (--frames > 0) Engine.NextFrame(tick);
-                else report(ShowResult.Finished);
-            };
-            Engine.NextFrame(tick);
+            Engine.AfterFrames(ShowFrames, () => report(ShowResult.Finished));
         }
     }
 }

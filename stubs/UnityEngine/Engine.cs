@@ -102,6 +102,13 @@ namespace UnityEngine
         /// <summary>Work for the start of the next frame, through the main-thread context.</summary>
         internal static void NextFrame(Action work) => context.Post(_ => work(), null);
 
+        /// <summary>Work for the start of the frame that many frames on (at least the next), through NextFrame.</summary>
+        internal static void AfterFrames(int frames, Action work) => NextFrame(() =>
+        {
+            if (frames > 1) AfterFrames(frames - 1, work);
+            else work();
+        });
+
         internal static void Send(Component c, string message, object arg = null)
         {
             var m = Find(c.GetType(), message, arg == null ? 0 : 1);

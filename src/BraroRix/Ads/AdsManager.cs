@@ -1,4 +1,5 @@
 using System;
+using GoogleMobileAds;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Services.Utilities;
@@ -6,7 +7,8 @@ using Services.Utilities;
 namespace BraroRix.Ads
 {
     /// <summary>
-    /// Shows interstitial and rewarded ads through the Unity ad network with the ids of UnityAds.
+    /// Shows interstitial and rewarded ads: the share RemotePlayer.UseAdmob of them through AdMob with
+    /// the ids of AdmobAds, the rest through the Unity ad network with the ids of UnityAds.
     /// RewardAdsIds holds one reward placement per ShowingPlace, in enum order. Kept across scene
     /// loads; a second instance destroys itself.
     /// </summary>
@@ -15,6 +17,7 @@ namespace BraroRix.Ads
         #region Variables
 
         public UnityAdsData UnityAds;
+        public AdmobAdsIds AdmobAds;
         public bool TestMode;
 
         public event Action AdShowed;
@@ -24,31 +27,40 @@ namespace BraroRix.Ads
         /// </summary>
         public event EventHandler OnRewarded;
 
+        // The AdMob share of the ads shown so far, less the ads AdMob served.
+        private float _admobShare;
+
         #endregion
 
-        public bool IsAdInMenuReady => Advertisement.IsReady(GetRewardPlacement(ShowingPlace.Store));
+        public bool IsAdInMenuReady => IsReady(GetRewardPlacement(ShowingPlace.Store), AdmobAds.RewardId);
 
-        public bool IsAdInGameReady => Advertisement.IsReady(GetRewardPlacement(ShowingPlace.InGame));
+        public bool IsAdInGameReady => IsReady(GetRewardPlacement(ShowingPlace.InGame), AdmobAds.RewardId);
 
         /// <summary>
-        /// Only the Unity network is wired in, so every ad comes from it; the AdMob share of
-        /// RemotePlayer.UseAdmob has no network to go to.
+        /// Whether the ad shown next comes from Unity Ads: AdMob serves one each time its share of
+        /// the ads adds up to a whole ad.
         /// </summary>
-        public bool IsUnityAds => true;
+        public bool IsUnityAds => _admobShare + RemotePlayer.UseAdmob < 1;
 
         protected override void OnInstanceAwake()
         {
             Advertisement.Initialize(UnityAds.AppId_Android, TestMode);
+            AdMob.Initialize(AdmobAds.AppId);
         }
 
         public void ShowInterstitialAd()
         {
-            Show(UnityAds.InterstitialAdsIds, false);
+            Show(UnityAds.InterstitialAdsIds, AdmobAds.InsterstitialId, false);
         }
 
         public void ShowRewardAd(ShowingPlace place)
         {
-            Show(GetRewardPlacement(place), true);
+            Show(GetRewardPlacement(place), AdmobAds.RewardId, true);
+        }
+
+        private bool IsReady(string placement, string admobId)
+        {
+            return IsUnityAds ? Advertisement.IsReady(placement) : AdMob.IsReady(admobId);
         }
 
         private string GetRewardPlacement(ShowingPlace place)
@@ -60,25 +72,32 @@ namespace BraroRix.Ads
         /// <summary>
         /// An ad that is not ready is skipped, and no event is raised for it.
         /// </summary>
-        private void Show(string placement, bool rewarded)
+        private void Show(string placement, string admobId, bool rewarded)
         {
-            if (!Advertisement.IsReady(placement))
+            var unity = IsUnityAds;
+            if (!IsReady(placement, admobId))
             {
-                Debug.LogWarning("Ad is not ready: " + placement);
+                Debug.LogWarning("Ad is not ready: " + (unity ? placement : admobId));
                 return;
             }
+            _admobShare += RemotePlayer.UseAdmob - (unity ? 0 : 1);
             if (AdShowed != null) AdShowed();
-            Advertisement.Show(placement, new ShowOptions
+            Action<bool> ended = finished =>
             {
-                resultCallback = result =>
+                if (AdFinished != null) AdFinished();
+                if (rewarded && finished && OnRewarded != null)
                 {
-                    if (AdFinished != null) AdFinished();
-                    if (rewarded && result == ShowResult.Finished && OnRewarded != null)
-                    {
-                        OnRewarded(this, EventArgs.Empty);
-                    }
+                    OnRewarded(this, EventArgs.Empty);
                 }
-            });
+            };
+            if (unity)
+            {
+                Advertisement.Show(placement, new ShowOptions { resultCallback = result => ended(result == ShowResult.Finished) });
+            }
+            else
+            {
+                AdMob.Show(admobId, ended);
+            }
         }
     }
 }

@@ -208,6 +208,8 @@ namespace Utilities.Currency
                     AchievementManager.Instance.OnAchievementAction(ValueType.Coins, PlayerProfile.Player.Coins + count);
                 }   
                 
+                // No launch ad for AdsTimerWhenPurchase days, stored as PlayerResolver.RegisterPlayer stores it.
+                PlayerPrefs.SetString("AvaliableAds", DateTime.Now.AddDays(RemotePlayer.AdsTimerWhenPurchase).ToShortDateString());
             }
             
             // Runs even when count is 0, which only saves the unchanged balance.
