@@ -51,11 +51,12 @@ public class SetupGame : MonoBehaviour
 
         FacebookManager.Init();
         // The continuation may run off the main thread, so it only sets a flag that the coroutine
-        // polls. If dependencies are not Available the flag stays false and startup waits forever.
+        // polls. A failed check or a status other than Available is logged and startup goes on.
         FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith((task) =>
         {
-            if (task.Result == DependencyStatus.Available)
-                _isDependencyChecked = true;
+            if (task.IsFaulted || task.Result != DependencyStatus.Available)
+                Debug.LogError("Firebase dependencies: " + (task.IsFaulted ? task.Exception.InnerException.Message : task.Result.ToString()));
+            _isDependencyChecked = true;
         });
         // Both Facebook and Firebase must be ready before the localization client starts.
         yield return new WaitUntil(() => FacebookManager.IsInitialized && _isDependencyChecked);

@@ -46,8 +46,9 @@ namespace Tests
             Assert.Equal(14, profile["Achievements"].AsArray().Count);
             Assert.Equal("coins_100", (string)profile["Achievements"][0]["Id"]);
 
-            // Network but no Play Games account: offline again, the same profile, the menu.
-            run.Device("{}").Play();
+            // Network, Play services that need an update (the Firebase check fails), no Play Games
+            // account: offline again, the same profile, the menu.
+            run.Device("{ \"playServices\": 2 }").Play();
             Assert.Contains("---> Offline: True", run.Output);
             Assert.Equal("Menu", run.Scene);
             Assert.Equal(id, (string)run.Profile["UserId"]);
