@@ -76,7 +76,12 @@ namespace Tests
             cloud.Play();
             EditUser(cloud, u => u["Coins"] = 321);
             File.Delete(Path.Combine(cloud.Data, "playerprefs.json"));
-            cloud.Play();
+            // A fresh install whose cloud read fails: the start goes on offline, the cloud save stays.
+            cloud.Device("{" + Ann + ", \"databaseReachable\": false }").Play();
+            Assert.Equal("Menu", cloud.Scene);
+            Assert.Equal(321, (int)User(cloud)["Coins"]);
+            File.Delete(Path.Combine(cloud.Data, "playerprefs.json"));
+            cloud.Device("{" + Ann + "}").Play();
             Assert.Contains("Case code: 2", cloud.Output);
             Assert.Equal("321", cloud.Text("Coins"));
             Assert.Equal(321, (int)cloud.Profile["Coins"]);

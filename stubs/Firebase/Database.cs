@@ -1,6 +1,6 @@
 // Stand-in for the Firebase Realtime Database (Firebase.Database): a JSON tree kept in database.json in
 // the data folder. Writes are applied to the file at once (the real SDK syncs them later, also offline);
-// reads fail while the device has no network. Arrays are stored as children keyed 0..n-1 and read back
+// reads fail while the device has no network, or when device.json says "databaseReachable": false. Arrays are stored as children keyed 0..n-1 and read back
 // as lists; null values and empty nodes are removed, as the server does.
 using System;
 using System.Collections;
@@ -35,7 +35,7 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            if (!Stubs.Device.NetworkReachable)
+            if (!Stubs.Device.NetworkReachable || !(Stubs.Device.Settings["databaseReachable"]?.GetValue<bool>() ?? true))
                 return Task.FromException<DataSnapshot>(new DatabaseException("Unable to reach the database: the network is unreachable."));
             var node = Tree.Read(Path);
             if (_byValue && node is JsonObject children)

@@ -93,7 +93,8 @@ namespace Utilities.Profile
             yield return new WaitUntil(() => _downloaded);
             Debug.Log("Continue...");
             // A failed fetch (null snapshot) and an empty remote node both count as "no cloud
-            // data"; with no local data either, a new player is registered.
+            // data"; with no local data either, a new player is registered, after a failed fetch on
+            // the device only, as the session is then offline.
             if ((_downloadedPlayerDataSnapshot == null && !PlayerPrefs.HasKey("PlayerData")) ||
                 (_downloadedPlayerDataSnapshot != null && _downloadedPlayerDataSnapshot.Value == null &&
                  !PlayerPrefs.HasKey("PlayerData")))
@@ -192,7 +193,10 @@ namespace Utilities.Profile
                 
                 case 3:
                     UnityEngine.Analytics.AnalyticsEvent.UserSignup(UnityEngine.Analytics.AuthorizationNetwork.Internal);
-                    RegisterPlayer(userId, username);
+                    if (GameManager.OfflineMode)
+                        RegisterLocalPlayer();
+                    else
+                        RegisterPlayer(userId, username);
                     break;
             }
      
@@ -218,13 +222,15 @@ namespace Utilities.Profile
 
         /// <summary>
         /// Runs when the database fetch finishes; a faulted or cancelled fetch is treated like "no
-        /// cloud data" rather than an error that stops startup.
+        /// cloud data" rather than an error that stops startup, and the session goes offline so that
+        /// the cloud copy it could not read is not overwritten.
         /// </summary>
         private static void OnLastSaveDownloaded(System.Threading.Tasks.Task<DataSnapshot> obj)
         {
             if (obj.IsFaulted || obj.IsCanceled)
             {
                 Debug.LogError("Database Error: " + obj.Exception);
+                GameManager.OfflineMode = true;
             }
             _downloadedPlayerDataSnapshot = obj.IsFaulted || obj.IsCanceled ? null : obj.Result;
             _downloaded = true;
