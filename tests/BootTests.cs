@@ -256,6 +256,7 @@ namespace Tests
             var cars2 = run.Profile["Achievements"][12];
             Assert.Equal(2, (int)cars2["CurrentValue"]);
             Assert.True((bool)cars2["Completed"]);
+            Assert.Equal(2, (int)User(run)["Achievements"]["12"]["CurrentValue"]);
         }
     }
 }

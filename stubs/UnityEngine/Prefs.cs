@@ -100,12 +100,12 @@ namespace UnityEngine
             TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { FieldsOnly } },
         };
 
-        // An object's fields make a JSON object, an array or list a JSON array (handed on to
-        // System.Text.Json); a plain value gives "{}".
+        // An object's fields make a JSON object (handed on to System.Text.Json); as in the engine, a
+        // top-level array, list or plain value gives "{}".
         public static string ToJson(object obj)
         {
             if (obj == null) return "";
-            return options.GetTypeInfo(obj.GetType()).Kind != JsonTypeInfoKind.None ? JsonSerializer.Serialize(obj, obj.GetType(), options) : "{}";
+            return options.GetTypeInfo(obj.GetType()).Kind == JsonTypeInfoKind.Object ? JsonSerializer.Serialize(obj, obj.GetType(), options) : "{}";
         }
 
         public static T FromJson<T>(string json)

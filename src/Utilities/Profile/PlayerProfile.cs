@@ -111,7 +111,7 @@ namespace Utilities.Profile
                                 FirebaseDatabaseManager.OnUpdate(Player.UserId, PlayerFields.Cars, Player.Cars, Player.LastSaveTime);
                                 break;
                             case PlayerFields.Achievements:
-                                FirebaseDatabaseManager.UpdateAchievements(Player.UserId, JsonUtility.ToJson(Player.Achievements));
+                                FirebaseDatabaseManager.UpdateAchievements(Player.UserId, "[" + string.Join(",", Player.Achievements.Select(a => JsonUtility.ToJson(a))) + "]");
                                 break;
                         }
                     }
