@@ -4,7 +4,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Firebase.Messaging;
 using GooglePlayGames;
+using Services.Firebase;
+using Services.Player;
 using UnityEngine;
 using Utilities.Achievements;
 using Utilities.Profile;
@@ -84,6 +87,23 @@ namespace Tests
             Assert.True(manager.Data[0].Completed);
             Assert.Equal(3, PlayerProfile.Player.Achievements[0].CurrentValue);
             Assert.False(manager.Data[1].Completed);
+        }
+
+        [Fact]
+        public void ASecondSocialLoginDestroysItselfSoAPushGivesCoinsOnce()
+        {
+            Engine.Step();
+            FirebasePushNotificationManager.Init();
+            SetupGame.IsDone = true;
+            PlayerProfile.Player = new PlayerData { UserId = "u-3", Cars = new List<int> { 2, 0, 0 } };
+            var first = new GameObject("SocialLogin").AddComponent<SocialLogin>();
+            new GameObject("SocialLogin").AddComponent<SocialLogin>();
+            FirebaseMessaging.DeliverMessage(new Dictionary<string, string>());
+            Engine.Step();
+            Engine.Step();
+            Assert.Same(first, SocialLogin.Instance);
+            Assert.Equal(20, PlayerProfile.Player.Coins);
+            Engine.Shutdown();
         }
     }
 }

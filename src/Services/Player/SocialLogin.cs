@@ -51,7 +51,13 @@ namespace Services.Player
 
 	    private void Awake()
         {
-            // Each new instance replaces Instance.
+            // The first instance stays; a later one (the scene loaded again) destroys itself, so the
+            // static handlers below are added once.
+            if (Instance != null && Instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
             Instance = this;
             FirebasePushNotificationManager.OnTokenReceivedEvent += OnTokenReceivedEvent;
             FirebasePushNotificationManager.OnMessageReceivedEvent += OnMessageReceivedEvent;
