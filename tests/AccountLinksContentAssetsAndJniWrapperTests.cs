@@ -7,6 +7,7 @@ using Com.Google.Android.Gms.Common.Api;
 using Com.Google.Android.Gms.Games;
 using Game;
 using Game.Car;
+using Services.Firebase;
 using UnityEngine;
 using Xunit;
 
@@ -42,12 +43,14 @@ namespace Tests
             auth.SignInViaGooglePlay("authcode-" + key);
             Assert.Equal(user, FirebaseAuthManager.User.UserId);
 
-            // Another user cannot take over a linked credential: the error callback runs, the user stays.
+            // Another user cannot take over a linked credential: the error callback gets why, the user stays.
             var other = SignInByEmail(auth, "other-" + key);
-            var failed = false;
-            FirebaseAuthManager.Linker.LinkByFacebook("token-" + key, u => linked = u.UserId, e => failed = true);
-            Assert.True(failed);
+            string error = null;
+            FirebaseAuthManager.Linker.LinkByFacebook("token-" + key, u => linked = u.UserId, e => error = e);
+            Assert.Equal("This credential is already associated with a different user account.", error);
             Assert.Equal(other, FirebaseAuthManager.User.UserId);
+            System.Threading.Tasks.Task.FromException(new TimeoutException("Timed out.")).Await(onError: e => error = e);
+            Assert.Equal("Timed out.", error);
         }
 
         [Fact]

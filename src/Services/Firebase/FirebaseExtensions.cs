@@ -34,9 +34,9 @@ namespace Services.Firebase
 			}
 			catch (Exception e)
 			{
-				// onError gets the inner exception's message, which is null when there is no inner
-				// exception.
-				onError?.Invoke(e.InnerException?.Message);
+				// onError gets the inner exception's message, or the exception's own when there is
+				// no inner exception (await hands on the task's first error itself).
+				onError?.Invoke((e.InnerException ?? e).Message);
 			}
 		}
 
@@ -58,12 +58,15 @@ namespace Services.Firebase
 			{
 				var result = await task;
 
-				// A null result is logged and onComplete is skipped, so onComplete only ever sees
-				// non-null values.
+				// A null result is logged and reported to onError instead of onComplete, so onComplete
+				// only ever sees non-null values.
 				if (result != null)
 					onComplete?.Invoke(result);
 				else
+				{
 					Debug.LogError("Problem while made an async operation.");
+					onError?.Invoke("Problem while made an async operation.");
+				}
 				
 				if(task.IsFaulted)
 					Debug.LogError(task.Exception);
@@ -73,7 +76,7 @@ namespace Services.Firebase
 			}
 			catch (Exception e)
 			{
-				onError?.Invoke(e.InnerException?.Message);
+				onError?.Invoke((e.InnerException ?? e).Message);
 			}
 		}
 
