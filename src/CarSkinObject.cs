@@ -20,6 +20,9 @@ public class CarSkinObject : MonoBehaviour
 
     private CarSkinController _controller;
 
+    // The slot whose ad is showing.
+    private static CarSkinObject _watching;
+
     private void OnEnable()
     {
         // Only ad-priced slots listen for rewards. Because _type is set in Init, a slot enabled
@@ -30,6 +33,9 @@ public class CarSkinObject : MonoBehaviour
 
     private void OnAdRewarded(object sender, System.EventArgs e)
     {
+        // Only the reward of this slot's own ad counts.
+        if (_watching != this) return;
+        _watching = null;
         // Each reward lowers the remaining count and saves it. At 0 the skin becomes Selected, so
         // 3 ads unlock a skin with price 3.
         _price--;
@@ -122,6 +128,7 @@ public class CarSkinObject : MonoBehaviour
             FindObjectOfType<InfoPopup>().Show(InfoPopup.InfoType.Ads);
         }
         
+        _watching = this;
         AdsManager.Instance.ShowRewardAd(ShowingPlace.Store);
     }
 }

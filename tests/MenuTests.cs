@@ -164,11 +164,11 @@ namespace Tests
         }
 
         [Fact]
-        public void AdCarProgressIsKeptAcrossStarts()
+        public void AdCarProgressIsKeptAcrossStartsAndAnAdCountsForItsOwnCarOnly()
         {
-            var run = new GameRun().Device("""{ "remoteSettings": { "Price_Car_2": 3, "Price_Car2_Type": 1 } }""");
+            var run = new GameRun().Device("""{ "remoteSettings": { "Price_Car_1": 2, "Price_Car1_Type": 1, "Price_Car_2": 3, "Price_Car2_Type": 1 } }""");
             run.Play("click SkinsTab", "click Car3", "wait 2.5");
-            Assert.Equal("2", run.Text("Car3Price"));
+            Assert.Equal(("2", "2"), (run.Text("Car3Price"), run.Text("Car2Price")));
             run.Play("click SkinsTab");
             Assert.Equal("2", run.Text("Car3Price"));
         }
