@@ -85,6 +85,8 @@ public class Opponent : MonoBehaviour
             if(time >= 1)
             {
                 _startMove = false;
+                // Done with this rival: the next UpdateOpponent starts the checks again.
+                _use = false;
 
                 OnFinishOpponent?.Invoke(null, null);
             }

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -264,6 +266,32 @@ namespace Tests
             Assert.DoesNotContain("[Ads] show", run.Output);
             Assert.Equal("No connection", V(run.Screen, "text ScoreNoConnectionLabel"));
             Assert.DoesNotContain("row:", run.Screen);
+        }
+    }
+
+    /// <summary>What the start cannot show of a run: how often a rival is passed.</summary>
+    [Collection("InProcess")]
+    public class RunInProcessTests : IDisposable
+    {
+        public void Dispose() => Engine.Shutdown();
+
+        [Fact]
+        public void ARivalPassedFinishesOnce()
+        {
+            Engine.Step();
+            GameManager.OfflineMode = true;
+            new GameObject("Car").AddComponent<PlayerController>().enabled = false;
+            var session = new GameObject("Session").AddComponent<Session>();
+            var opponent = new GameObject("Opponent").AddComponent<Opponent>();
+            opponent.MovePlatform = new GameObject("Platform", typeof(RectTransform)).GetComponent<RectTransform>();
+            opponent.Data = new GameObject("Data");
+            (opponent.PlayerImage, opponent.Score) = (opponent.Data.AddComponent<RawImage>(), opponent.Data.AddComponent<Text>());
+            var finished = 0;
+            opponent.OnFinishOpponent += (_, _) => finished++;
+            opponent.UpdateOpponent(null, "20");
+            session.CurrentScore = 30;
+            Engine.Run(1);
+            Assert.Equal(1, finished);
         }
     }
 }
