@@ -134,7 +134,7 @@ using UnityEngine;
              
              // Profile slots 0, 1 and 2 hold the Hulk, Magnet and Airplane saves. Each finish
              // callback silences sound and closes the indicator before reverting its element.
-             _hulkMode = new PowerUp(1,HulkData, Utilities.Profile.PlayerProfile.Player.PowerUps[0],this, Hulk.Activate, ()=>
+             _hulkMode = new PowerUp(0,HulkData, Utilities.Profile.PlayerProfile.Player.PowerUps[0],this, Hulk.Activate, ()=>
              {
                  AudioController.Instance.PowerUpOff();
                  Indication.Close();
@@ -142,7 +142,7 @@ using UnityEngine;
 
              });
              
-             _magnet = new PowerUp(2,MagnetData, Utilities.Profile.PlayerProfile.Player.PowerUps[1],this, Magnet.Activate,()=>
+             _magnet = new PowerUp(1,MagnetData, Utilities.Profile.PlayerProfile.Player.PowerUps[1],this, Magnet.Activate,()=>
              {
                  AudioController.Instance.PowerUpOff();
                  Indication.Close();
@@ -150,7 +150,7 @@ using UnityEngine;
                  
              });
              
-             _airplaneMode = new PowerUp(3,AirplaneData, Utilities.Profile.PlayerProfile.Player.PowerUps[2],this, AirPlane.Activate,()=>
+             _airplaneMode = new PowerUp(2,AirplaneData, Utilities.Profile.PlayerProfile.Player.PowerUps[2],this, AirPlane.Activate,()=>
              {
                  AudioController.Instance.PowerUpOff();
                  Indication.Close();
