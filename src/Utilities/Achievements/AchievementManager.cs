@@ -41,7 +41,7 @@ namespace Utilities.Achievements
             
             if (playersAchievements == null)
             {
-                Data = DefaultDataAndroid.Data;
+                Data = (AchievementData[])DefaultDataAndroid.Data.Clone();
             }
             else
             {
