@@ -52,7 +52,8 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
 
         float timer = 0;
 
-        while (timer < 1)
+        // The last pass, at 1 or past it, sets the end values.
+        while (true)
         {
             // Background grows from 5 x 4.25 to 9 x 7.25 to fill the wider view.
             Vector2 b = Vector2.Lerp(new Vector2(5, 4.25f), new Vector2(9, 7.25f), timer);
@@ -70,6 +71,7 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
             // Lerps from the current position each frame, so the camera eases in and lands exactly
             // on -7.5 only at the end.
             Cam.transform.localPosition = Vector3.Lerp(Cam.transform.localPosition, new Vector3(Cam.transform.localPosition.x, -7.5f, Cam.transform.localPosition.z), timer);
+            if (timer >= 1) break;
 
             // Times 3 makes the rise last about a third of a second.
             timer += Time.deltaTime * 3;
@@ -94,7 +96,7 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
 
         float timer = 0;
 
-        while (timer < 1)
+        while (true)
         {
             Vector2 b = Vector2.Lerp(new Vector2(9, 7.25f), new Vector2(5, 4.25f), timer);
             Background.localScale = new Vector3(b.x, b.y, 1);
@@ -109,6 +111,7 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
 
             // Eases back to camera height -9.1.
             Cam.transform.localPosition = Vector3.Lerp(Cam.transform.localPosition, new Vector3(Cam.transform.localPosition.x, -9.1f, Cam.transform.localPosition.z), timer);
+            if (timer >= 1) break;
 
             timer += Time.deltaTime * 3;
 
