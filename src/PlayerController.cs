@@ -393,7 +393,7 @@ public class PlayerController : MonoBehaviour
 
                 ParticleSystem system = particle.GetComponent<ParticleSystem>();
                 // Lives long enough for the last particle emitted at the end of the run to finish.
-                float timeToDestroy = system.main.duration + system.main.startLifetime.constantMin;
+                float timeToDestroy = system.main.duration + system.main.startLifetime.constantMax;
                 Destroy(particle, timeToDestroy);
             }
 

@@ -122,8 +122,9 @@ namespace UnityEngine
 
         public struct MinMaxCurve
         {
-            public float constantMin;
-            public MinMaxCurve(float constant) { constantMin = constant; }
+            // As in the engine, a constant is kept as the max; the min stays 0.
+            public float constantMin, constantMax;
+            public MinMaxCurve(float constant) { constantMax = constant; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
     }
