@@ -105,6 +105,7 @@ using UnityEngine;
             {
                 Background.localScale = new Vector3(9, 6.75f, 1);
                 Background.transform.localPosition = new Vector3(0, 13f, 0);
+                _clouds.Clouds.localScale = new Vector3(1.8f, 1.8f, 1f);
                 transform.localPosition = new Vector3(transform.localPosition.x, 2,
                     transform.localPosition.z);
                 Cam.fieldOfView = 95f;
@@ -116,6 +117,7 @@ using UnityEngine;
             {
                 Background.localScale = new Vector3(5, 3.75f, 1);
                 Background.transform.localPosition = new Vector3(0, 4.5f, 0);
+                _clouds.Clouds.localScale = Vector3.one;
                 transform.localPosition = new Vector3(transform.localPosition.x, 0.25f,
                     transform.localPosition.z);
                 Cam.fieldOfView = 60f;
