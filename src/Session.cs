@@ -117,7 +117,7 @@ public class Session : MonoBehaviour
             if (PlayerProfile.Player.Coins >= Mathf.Abs(amount))
             {
                 PlayerProfile.Player.Coins += amount;
-                AnalyticsEvent.ItemSpent(AcquisitionType.Soft, "Revive payment", amount, "Coin", PlayerProfile.Player.Coins);
+                AnalyticsEvent.ItemSpent(AcquisitionType.Soft, "Revive payment", Mathf.Abs(amount), "Coin", PlayerProfile.Player.Coins);
                 FindObjectOfType<PopupInGameManager>().OnSaveScreenAction();
             }
         }
