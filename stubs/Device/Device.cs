@@ -1,9 +1,11 @@
 // Stand-in for the phone itself: the data folder ($GAME_DATA, default ./gamedata) where the other
 // stand-ins keep their files, and the device settings file in it (device.json): network reachable or
 // not, system language, country, screen, Play Games account, Facebook account and friends, remote
-// settings. Every stand-in reads the device, and reads and writes its JSON files, through this class.
+// settings, requests that fail. Every stand-in reads the device, and reads and writes its JSON files,
+// through this class.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -54,6 +56,11 @@ namespace Stubs
         public static string Language => Settings["language"]?.GetValue<string>() ?? "English";
 
         public static string Country => Settings["country"]?.GetValue<string>() ?? "US";
+
+        /// <summary>How a request to this address goes wrong by the "requests" setting (address parts to
+        /// "error" or "never"): "error" fails it, "never" leaves it unanswered; null answers it.</summary>
+        public static string RequestFault(string address) =>
+            (Settings["requests"] as JsonObject)?.FirstOrDefault(p => address.Contains(p.Key)).Value?.GetValue<string>();
 
         /// <summary>An account object ("playGames", "facebook") or null when none is set.</summary>
         public static JsonObject Account(string name) => Settings[name] as JsonObject;

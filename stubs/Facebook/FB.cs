@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON). The account and its friends come
 // from the "facebook" entry of device.json; with no account there, or no network, login fails. Graph
 // requests answer /me/friends from the account's friends and /me/picture with a blank texture named
-// after the user. Callbacks are invoked at once. Nothing is kept on disk: a new process starts logged out.
+// after the user, or fail or go unanswered by the device's "requests" setting. Callbacks are invoked at
+// once. Nothing is kept on disk: a new process starts logged out.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,7 +72,9 @@ namespace Facebook.Unity
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
             var account = Stubs.Device.Account("facebook");
-            var result = new Result { Error = IsLoggedIn ? Unreachable(account) : "Not logged in." };
+            var fault = Stubs.Device.RequestFault(query);
+            if (fault == "never") return;
+            var result = new Result { Error = !IsLoggedIn ? "Not logged in." : Unreachable(account) ?? (fault == "error" ? "The request failed." : null) };
             var parts = query.Split('?');
             var get = result.Error == null && method == HttpMethod.GET;
             if (get && parts[0] == "/me/friends")

@@ -1,6 +1,8 @@
 // Stand-in for the game engine's web requests (UnityEngine.Networking), only the picture download the
 // game makes: a request completes on the next frame with a placeholder Texture2D named after the url
-// (size from the url's width=/height=, else 64x64); with no network (device.json) it fails: no content.
+// (size from the url's width=/height=, else 64x64); with no network (device.json) it fails, and the
+// device's "requests" setting may fail it or leave it unanswered. A failed request has an error, and
+// getting its content throws, as in the engine.
 using System;
 
 namespace UnityEngine.Networking
@@ -8,6 +10,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         public string url { get; }
+        public string error { get; private set; }
         internal Texture2D Texture;
         private UnityWebRequestAsyncOperation _operation;
 
@@ -23,8 +26,11 @@ namespace UnityEngine.Networking
 
         private void Complete()
         {
-            if (Stubs.Device.NetworkReachable)
+            var fault = Stubs.Device.RequestFault(url);
+            if (fault == "never") return;
+            if (Stubs.Device.NetworkReachable && fault == null)
                 Texture = Texture2D.Placeholder(url, url);
+            else error = "Cannot connect to destination host";
             _operation.isDone = true;
         }
 
@@ -40,7 +46,8 @@ namespace UnityEngine.Networking
 
     public static class DownloadHandlerTexture
     {
-        /// <summary>The downloaded picture; null before completion or after a failure.</summary>
-        public static Texture2D GetContent(UnityWebRequest www) => www.Texture;
+        /// <summary>The downloaded picture; null before completion; a failed request throws.</summary>
+        public static Texture2D GetContent(UnityWebRequest www) =>
+            www.error == null ? www.Texture : throw new InvalidOperationException(www.error);
     }
 }

@@ -82,7 +82,11 @@ namespace UnityEngine
         public Transform transform => tr;
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && (tr.parentTr == null || tr.parentTr.go.activeInHierarchy);
-        public void SetActive(bool value) => Engine.SetActive(this, value);
+        public void SetActive(bool value)
+        {
+            if (destroyed) throw new InvalidOperationException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            Engine.SetActive(this, value);
+        }
         public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
         public bool CompareTag(string tag) => _tag == tag;
 
@@ -186,6 +190,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
+
+        public void StopAllCoroutines() => Coroutines.StopAll(this);
     }
 
     public class ScriptableObject : Object
