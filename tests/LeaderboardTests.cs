@@ -85,6 +85,24 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedOrUnansweredFacebookRequestsStillEndInTheBoardAndTheFriendsThatCame()
+        {
+            var friends = new[] { "1 | Cid | 2.5M", "2 | Bob | 2.5K", "3 | Ann | 700 | you", "4 | Eve | 0" };
+            foreach (var (fault, shown) in new[] { ("graph.facebook.com/fb-2/\": \"never", new string[0]),
+                ("graph.facebook.com/fb-2/\": \"error", friends), ("/me/picture\": \"error", friends), ("/me/friends\": \"error", new string[0]) })
+            {
+                var run = new GameRun().Device(Friends.Insert(1, "\"requests\": {\"" + fault + "\"}, "))
+                    .Cloud(Board(Entry("Bob", 2500, "fb-2"), Entry("Cid", 2500000, "fb-3"), Entry("Ann", 700, "fb-1")));
+                // The friends tab is tapped again before the friends have come.
+                run.Play("click LeaderboardTab", "click FriendsTab", "click LeaderboardConnect", "click FriendsTab", "wait 11",
+                    "click GlobalTab", "click FriendsTab");
+                Assert.DoesNotContain("[exception]", run.Output);
+                Assert.Equal(3, Rows(run.Screens[5]).Length);
+                Assert.Equal(shown, Rows(run.Screen));
+            }
+        }
+
+        [Fact]
         public void ALoggedInPlayerWithoutFriendsSeesTheNoFriendsLabel()
         {
             var run = new GameRun().Device("{" + Ann + ", \"facebook\": {\"id\": \"fb-1\", \"name\": \"Ann Lee\", \"friends\": []}}")

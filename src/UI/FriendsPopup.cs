@@ -95,6 +95,7 @@ namespace UI
         {
             if (FB.IsLoggedIn)
             {
+                StopAllCoroutines();
                 Clean();
                 _friends = null;
                 _players = null;
@@ -144,9 +145,9 @@ namespace UI
                 FriendScroll.gameObject.SetActive(true);
                 return;
             }
-            // Both lists must be non-null here; this holds only after WaitFriends has finished
-            // while logged in.
-            if (_friendList.Count == 0 || _friends.Count == 0)
+            // A list is still null while WaitFriends has not finished; the friends scroll is then
+            // shown as it is.
+            if (_friendList?.Count == 0 || _friends?.Count == 0)
             {
                 GlobalScroll.gameObject.SetActive(false);
                 FriendScroll.gameObject.SetActive(true);
@@ -164,10 +165,15 @@ namespace UI
             if (FB.IsInitialized && FB.IsLoggedIn)
             {
                 StartCoroutine(WaitFriends());
-                // The raw graph result is cast without checks; WaitFriends stays blocked until
-                // this callback sets _friendList.
+                // A failed request gives an empty list; WaitFriends stays blocked until this
+                // callback sets _friendList.
                 FB.API("/me/friends", HttpMethod.GET, result =>
                 {
+                    if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
+                    {
+                        _friendList = new List<object>();
+                        return;
+                    }
                     var dict = (Dictionary<string, object>) Json.Deserialize(result.RawResult);
                     _friendList = (List<object>) dict["data"];
                 });
@@ -181,6 +187,10 @@ namespace UI
             if (string.IsNullOrEmpty(result.Error) && !result.Cancelled)
             {
                 _myPic = result.Texture;
+            }
+            else
+            {
+                _myPic = DefaultImage;
             }
         }
 
@@ -343,8 +353,8 @@ namespace UI
                 yield break;
             }
             
-            // The player's own picture must have arrived before their entry is built; this wait
-            // has no timeout.
+            // The player's own picture (DefaultImage when its request fails) must have arrived before
+            // their entry is built; this wait has no timeout.
             yield return new WaitUntil(() => _myPic != null);
             object self;
             long myScore;
@@ -390,7 +400,8 @@ namespace UI
         }
 
         /// <summary>
-        /// Friends without a matching FacebookId in the leaderboard get a score of 0.
+        /// Friends without a matching FacebookId in the leaderboard get a score of 0, and a failed
+        /// picture download gets DefaultImage.
         /// </summary>
         private IEnumerator GetFriendPhotoAndScore(string userName, string id)
         {
@@ -398,7 +409,7 @@ namespace UI
             using (var webRequest = UnityWebRequestTexture.GetTexture($"https://graph.facebook.com/{id}/picture?width=64&height=64"))
             {
                 yield return webRequest.SendWebRequest();
-                pic = DownloadHandlerTexture.GetContent(webRequest);
+                pic = string.IsNullOrEmpty(webRequest.error) ? DownloadHandlerTexture.GetContent(webRequest) : DefaultImage;
             }
             long score = 0;
             foreach (var pair in LeaderboardManager.Instance.LeaderBoard.Values)
@@ -418,9 +429,9 @@ namespace UI
         private IEnumerator TimeoutTimer()
         {
             yield return new WaitForSeconds(10);
-            // _isDone starts at 1 for the player, so a single missing friend response does not set
-            // this flag.
-            _timeOut = _isDone < _friendsCount;
+            // _isDone starts at 1 for the player, so the flag is set while any friend response is
+            // missing.
+            _timeOut = _isDone <= _friendsCount;
         }
         
         private void OnFetchLeaderBoard()
