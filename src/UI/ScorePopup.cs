@@ -63,7 +63,7 @@ namespace UI
             GetData();
         }
 
-        private void OnDestroy()
+        private void OnDisable()
         {
             FacebookManager.OnTokenReceived -= OnFacebookSignIn;
         }
@@ -91,6 +91,11 @@ namespace UI
                 LeaderboardManager.Instance.GetLeaderBoard(LeaderBoardFetched);
                 FB.API("/me/friends", HttpMethod.GET, res =>
                 {
+                    if (!string.IsNullOrEmpty(res.Error) || res.Cancelled)
+                    {
+                        FriendList = new List<object>();
+                        return;
+                    }
                     var responseObject = Json.Deserialize(res.RawResult) as Dictionary<string, object>;
                     FriendList = (List<object>)responseObject["data"];
                 });
@@ -109,6 +114,10 @@ namespace UI
             {
                 _myPic = result.Texture;
             }
+            else
+            {
+                _myPic = Texture2D.whiteTexture;
+            }
         }
 
         private void LeaderBoardFetched()
@@ -118,16 +127,21 @@ namespace UI
 
         IEnumerator WaitFriends()
         {
-            // If any of the three never arrives, for example when the picture request errors, this
-            // keeps waiting.
+            // If any of the three never arrives this keeps waiting; a failed friends or picture
+            // request gives no friends or a white picture.
             yield return new WaitUntil(() =>
                 FriendList != null &&
                 _isLeaderBoardFetched
                 && _myPic != null);
             var count = 0;
             _isDone = 0;
+            _timeOut = false;
             _friendsCount = FriendList.Count;
             Friends = new List<Friend>(_friendsCount);
+            foreach (Transform row in FriendUIParent)
+            {
+                Destroy(row.gameObject);
+            }
             // With no friends, no rows are built, not even the player's own.
             if (_friendsCount == 0)
             {
@@ -189,7 +203,7 @@ namespace UI
                 ("https://graph.facebook.com/" + id + "/picture?width=64&height=64"))
             {
                 yield return webRequest.SendWebRequest();
-                photo = DownloadHandlerTexture.GetContent(webRequest);
+                photo = string.IsNullOrEmpty(webRequest.error) ? DownloadHandlerTexture.GetContent(webRequest) : Texture2D.whiteTexture;
             }
 
             // A friend missing from the leaderboard scores 0. TryParse also leaves 0 when

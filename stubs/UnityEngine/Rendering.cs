@@ -71,6 +71,8 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
+        public static Texture2D whiteTexture { get; } = new Texture2D(4, 4) { name = "white" };
+
         /// <summary>A downloaded picture's placeholder, sized by the url's width= and height= (else 64x64).</summary>
         internal static Texture2D Placeholder(string url, string name)
         {
