@@ -112,6 +112,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ASignInAfterTheSettingsScreenIsGoneReachesTheScorePopup()
+        {
+            var run = Kept("""{"UserId":"u-1","UserName":"Ann","HighScore":50,"Cars":[2,0,0],"PowerUps":[{"Id":1},{"Id":2},{"Id":3}]}""")
+                .Device("""{ "facebook": { "id": "fb-1", "name": "Ann Lee" } }""");
+            run.Play("click SettingsTab", "click SettingsTab", "click PlayButton", "wait 27", "click ScoreConnectFacebook");
+            Assert.Equal("No connection", GameRun.Value(run.Screens[^2], "text ScoreNoConnectionLabel"));
+            Assert.Equal("", run.Text("ScoreNoConnectionLabel"));
+            Assert.DoesNotContain("[exception]", run.Output);
+        }
+
+        [Fact]
         public void MoreGamesOpensItsLink()
         {
             var run = new GameRun();

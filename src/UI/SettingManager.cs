@@ -22,6 +22,7 @@ namespace UI
         /// Static, so one wrapper is shared by every instance of this screen.
         /// </summary>
         private static SupportPlayerWrapper _supportPlayer;
+        private System.EventHandler<Facebook.Unity.AccessToken> _onTokenReceived;
 
         private void OnEnable()
         {
@@ -76,8 +77,8 @@ namespace UI
                 AudioController.Instance.IsEnableMusic = isEnabled;
             });
             // When a valid token arrives, the Facebook user id is linked to the profile and saved,
-            // and the connect button is hidden.
-            FacebookManager.OnTokenReceived += (sender, token) =>
+            // and the connect button is hidden, until this screen is destroyed.
+            FacebookManager.OnTokenReceived += _onTokenReceived = (sender, token) =>
             {
                 if (Facebook.Unity.FB.IsLoggedIn)
                 {
@@ -92,6 +93,7 @@ namespace UI
         {
             Sound.onValueChanged.RemoveAllListeners();
             Music.onValueChanged.RemoveAllListeners();
+            FacebookManager.OnTokenReceived -= _onTokenReceived;
         }
 
         public void OpenSupport()
