@@ -20,11 +20,15 @@ public class UIMainMenu : MonoBehaviour
     private void Fit()
     {
         // Sprites wider than 700 px are scaled down to that width with the aspect kept. A 1400×600
-        // sprite becomes 700×300.
+        // sprite becomes 700×300; narrower ones keep their own size.
         if (Car.sprite.texture.width > WIDTH)
         {
             float rate = WIDTH / Car.sprite.texture.width;
             Car.rectTransform.sizeDelta = new Vector2(Car.sprite.texture.width * rate, Car.sprite.texture.height * rate);
+        }
+        else
+        {
+            Car.rectTransform.sizeDelta = new Vector2(Car.sprite.texture.width, Car.sprite.texture.height);
         }
     }
     
