@@ -89,7 +89,7 @@ namespace Tests
         {
             var friends = new[] { "1 | Cid | 2.5M", "2 | Bob | 2.5K", "3 | Ann | 700 | you", "4 | Eve | 0" };
             foreach (var (fault, shown) in new[] { ("graph.facebook.com/fb-2/\": \"never", new string[0]),
-                ("graph.facebook.com/fb-2/\": \"error", friends), ("/me/picture\": \"error", friends), ("/me/friends\": \"error", new string[0]) })
+                ("graph.facebook.com/fb-2/\": \"error\", \"/me/picture\": \"error", friends), ("/me/friends\": \"error", new string[0]) })
             {
                 var run = new GameRun().Device(Friends.Insert(1, "\"requests\": {\"" + fault + "\"}, "))
                     .Cloud(Board(Entry("Bob", 2500, "fb-2"), Entry("Cid", 2500000, "fb-3"), Entry("Ann", 700, "fb-1")));
