@@ -216,6 +216,11 @@ namespace Tests
             alone.Play("click PlayButton", "wait 1.6");
             Assert.Equal("Game", alone.Scene);
             Assert.DoesNotContain("rival", V(alone.Screen, "run"));
+
+            // A failed friends request leaves the placeholders.
+            var failed = Kept(500, 300, "fb-1").Device(Online.Insert(1, "\"requests\": {\"/me/friends\": \"error\"}, ")).Cloud(board);
+            failed.Play("click PlayButton", "wait 1.6");
+            Assert.Contains("rival 2500", V(failed.Screen, "run"));
         }
 
         [Fact]

@@ -61,6 +61,11 @@ namespace Game
 				"/me/friends",
 				HttpMethod.GET, result =>
 				{
+					if (!string.IsNullOrEmpty(result.Error) || result.Cancelled)
+					{
+						FriendList = new List<object>();
+						return;
+					}
 					var dictionary = (Dictionary<string, object>) Json.Deserialize(result.RawResult);
 
 					FriendList = (List<object>) dictionary["data"];
