@@ -205,7 +205,8 @@ namespace Tests
                 {"LeaderBoard": {"Bob": {"HighScore": "20", "FacebookId": "fb-2"}, "Cid": {"HighScore": "60", "FacebookId": "fb-3"},
                                  "Zed": {"HighScore": "9000", "FacebookId": "fb-9"}}}
                 """;
-            var run = Kept(500, 300, "fb-1").Device(Online).Cloud(board);
+            // Bob's picture fails to download: he is still a rival.
+            var run = Kept(500, 300, "fb-1").Device(Online.Insert(1, "\"requests\": {\"graph.facebook.com/fb-2/\": \"error\"}, ")).Cloud(board);
             run.Play("click PlayButton", "wait 1.6", "wait 2.5", "wait 2.5");
             var s = run.Screens;
             Assert.Equal(("20", "speed 1.32, rival 20"), (V(s[2], "text OpponentScore"), V(s[2], "run")));

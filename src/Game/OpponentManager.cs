@@ -137,7 +137,7 @@ namespace Game
 				UnityWebRequestTexture.GetTexture("https://graph.facebook.com/" + id + "/picture?width=64&height=64"))
 			{
 				yield return photo.SendWebRequest();
-				texture = DownloadHandlerTexture.GetContent(photo);
+				texture = string.IsNullOrEmpty(photo.error) ? DownloadHandlerTexture.GetContent(photo) : null;
 			}
 
 			long score = 0;
