@@ -93,12 +93,12 @@ namespace Tests
             {
                 var run = new GameRun().Device(Friends.Insert(1, "\"requests\": {\"" + fault + "\"}, "))
                     .Cloud(Board(Entry("Bob", 2500, "fb-2"), Entry("Cid", 2500000, "fb-3"), Entry("Ann", 700, "fb-1")));
-                // The friends tab is tapped again before the friends have come.
+                // The friends tab is tapped again before the friends have come: it shows them when they come.
                 run.Play("click LeaderboardTab", "click FriendsTab", "click LeaderboardConnect", "click FriendsTab", "wait 11",
-                    "click GlobalTab", "click FriendsTab");
+                    "click GlobalTab");
                 Assert.DoesNotContain("[exception]", run.Output);
-                Assert.Equal(3, Rows(run.Screens[5]).Length);
-                Assert.Equal(shown, Rows(run.Screen));
+                Assert.Equal(shown, Rows(run.Screens[5]));
+                Assert.Equal(3, Rows(run.Screen).Length);
             }
         }
 

@@ -146,7 +146,7 @@ namespace UI
                 return;
             }
             // A list is still null while WaitFriends has not finished; the friends scroll is then
-            // shown as it is.
+            // shown as it is, and filled when ShowGlobal ends.
             if (_friendList?.Count == 0 || _friends?.Count == 0)
             {
                 GlobalScroll.gameObject.SetActive(false);
@@ -319,6 +319,12 @@ namespace UI
             }
             GenerateGlobal();
             Loading.Stop();
+            // The friends tab, tapped while the lists were loading, shows the friends now.
+            if (FriendActive.activeSelf)
+            {
+                SwitchToFriends();
+                yield break;
+            }
             GlobalScroll.gameObject.SetActive(true);
             FriendScroll.gameObject.SetActive(false);
         }
