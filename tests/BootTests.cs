@@ -77,7 +77,7 @@ namespace Tests
             EditUser(cloud, u => u["Coins"] = 321);
             File.Delete(Path.Combine(cloud.Data, "playerprefs.json"));
             // A fresh install whose cloud read fails: the start goes on offline, the cloud save stays.
-            cloud.Device("{" + Ann + ", \"databaseReachable\": false }").Play();
+            cloud.Device("{" + Ann + ", \"requests\": { \"Users/\": \"error\" } }").Play();
             Assert.Equal("Menu", cloud.Scene);
             Assert.Equal(321, (int)User(cloud)["Coins"]);
             File.Delete(Path.Combine(cloud.Data, "playerprefs.json"));

@@ -1,7 +1,8 @@
 // Stand-in for the Firebase Realtime Database (Firebase.Database): a JSON tree kept in database.json in
 // the data folder. Writes are applied to the file at once (the real SDK syncs them later, also offline);
-// reads fail while the device has no network, or when device.json says "databaseReachable": false. Arrays are stored as children keyed 0..n-1 and read back
-// as lists; null values and empty nodes are removed, as the server does.
+// reads fail while the device has no network, and the device's "requests" setting may fail a read of a
+// path or leave it unanswered. Arrays are stored as children keyed 0..n-1 and read back as lists; null
+// values and empty nodes are removed, as the server does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,7 +36,9 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            if (!Stubs.Device.NetworkReachable || !(Stubs.Device.Settings["databaseReachable"]?.GetValue<bool>() ?? true))
+            var fault = Stubs.Device.RequestFault(string.Join("/", Path));
+            if (fault == "never") return new TaskCompletionSource<DataSnapshot>().Task;
+            if (!Stubs.Device.NetworkReachable || fault == "error")
                 return Task.FromException<DataSnapshot>(new DatabaseException("Unable to reach the database: the network is unreachable."));
             var node = Tree.Read(Path);
             if (_byValue && node is JsonObject children)
