@@ -145,7 +145,7 @@ public class PlayerController : MonoBehaviour
         }
 
         // Flying uses a slower roll; driving uses a quick yaw.
-        _move = StartCoroutine(PowerUpManager.IsAirplaneActive ? A_MoveLeft() : MoveLeft());
+        _move = StartCoroutine(PowerUpManager.IsAirplaneActive ? AirplaneMoveLeft() : MoveLeft());
 
     }
 
@@ -165,7 +165,7 @@ public class PlayerController : MonoBehaviour
             Constrains = PlayerController.MoveConstrains.BlockEverything;
         }
 
-        _move = StartCoroutine(PowerUpManager.IsAirplaneActive ? A_MoveRight() : MoveRight());
+        _move = StartCoroutine(PowerUpManager.IsAirplaneActive ? AirplaneMoveRight() : MoveRight());
     }
 
     private void Update()
@@ -182,7 +182,7 @@ public class PlayerController : MonoBehaviour
     /// Airplane lane change: 0.5 seconds with a roll peaking at 25 degrees; _position changes only
     /// at the end.
     /// </summary>
-    private IEnumerator A_MoveLeft()
+    private IEnumerator AirplaneMoveLeft()
     {
         // Lanes are 1.25 apart, so from the right lane it goes 1.25 to 0, from the centre 0 to
         // -1.25.
@@ -197,8 +197,8 @@ public class PlayerController : MonoBehaviour
             // Steps on physics ticks because MoveRotation is applied to the rigidbody.
             yield return new WaitForFixedUpdate();
             _rigidbody.MoveRotation(Quaternion.Euler(-30, 0, curve.Evaluate(timer)));
-            float z = Mathf.Lerp(start, start - 1.25f, timer * 2);
-            transform.localPosition = new Vector3(z, transform.localPosition.y, transform.localPosition.z);
+            float x = Mathf.Lerp(start, start - 1.25f, timer * 2);
+            transform.localPosition = new Vector3(x, transform.localPosition.y, transform.localPosition.z);
             timer += Time.deltaTime;
         }
 
@@ -209,7 +209,7 @@ public class PlayerController : MonoBehaviour
         _move = null;
     }
 
-    private IEnumerator A_MoveRight()
+    private IEnumerator AirplaneMoveRight()
     {
         float start = _position == 0 ? 0f : -1.25f;
 
@@ -220,8 +220,8 @@ public class PlayerController : MonoBehaviour
         {
             yield return new WaitForFixedUpdate();
             _rigidbody.MoveRotation(Quaternion.Euler(-30, 0, curve.Evaluate(timer)));
-            float z = Mathf.Lerp(start, start + 1.25f, timer * 2);
-            transform.localPosition = new Vector3(z, transform.localPosition.y, transform.localPosition.z);
+            float x = Mathf.Lerp(start, start + 1.25f, timer * 2);
+            transform.localPosition = new Vector3(x, transform.localPosition.y, transform.localPosition.z);
         }
 
         transform.localPosition = new Vector3(start + 1.25f, transform.localPosition.y, transform.localPosition.z);
@@ -249,8 +249,8 @@ public class PlayerController : MonoBehaviour
             yield return new WaitForFixedUpdate();
             _rigidbody.MoveRotation(Quaternion.Euler(-30, curve.Evaluate(timer), 0));
             // timer * 5 maps 0 to 0.2 seconds onto 0 to 1.
-            float z = Mathf.Lerp(start, start - 1.25f, timer * 5);
-            transform.localPosition = new Vector3(z, transform.localPosition.y, transform.localPosition.z);
+            float x = Mathf.Lerp(start, start - 1.25f, timer * 5);
+            transform.localPosition = new Vector3(x, transform.localPosition.y, transform.localPosition.z);
             timer += Time.deltaTime;
         }
 
@@ -271,8 +271,8 @@ public class PlayerController : MonoBehaviour
         {
             yield return new WaitForFixedUpdate();
             _rigidbody.MoveRotation(Quaternion.Euler(-30, curve.Evaluate(timer), 0));
-            float z = Mathf.Lerp(start, start + 1.25f, timer * 5);
-            transform.localPosition = new Vector3(z, transform.localPosition.y, transform.localPosition.z);
+            float x = Mathf.Lerp(start, start + 1.25f, timer * 5);
+            transform.localPosition = new Vector3(x, transform.localPosition.y, transform.localPosition.z);
         }
 
         transform.localPosition = new Vector3(start + 1.25f, transform.localPosition.y, transform.localPosition.z);

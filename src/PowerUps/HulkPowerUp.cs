@@ -40,7 +40,7 @@ using UnityEngine;
              _isActive = true;
              // Centres the player before growing.
              _controller.MoveToCenter();
-             StartCoroutine(GrowUp(1, 5));
+             StartCoroutine(Resize(1, 5));
              
          }
 
@@ -48,28 +48,28 @@ using UnityEngine;
          /// Only 1→5 and 5→1 are handled: the branches test startScale &gt; targetScale and
          /// targetScale == 5, and the end states are fixed for those two.
          /// </summary>
-         private IEnumerator GrowUp(int startScale, int targetScale)
+         private IEnumerator Resize(int startScale, int targetScale)
          {
              var timer =0f;
              
              while (timer < 1)
              {
-                 var result = Mathf.Lerp(startScale, targetScale, timer);
+                 var scale = Mathf.Lerp(startScale, targetScale, timer);
 
                  // Shrinking runs each value from the grown set back to the normal set.
                  if (startScale > targetScale)
                  {
-                     var sky_desscale = Vector2.Lerp(new Vector2(9, 6.75f), new Vector2(5, 3.75f), timer);
+                     var skyScale = Vector2.Lerp(new Vector2(9, 6.75f), new Vector2(5, 3.75f), timer);
              
-                     Background.localScale = new Vector3(sky_desscale.x, sky_desscale.y, 1);
+                     Background.localScale = new Vector3(skyScale.x, skyScale.y, 1);
                      Background.transform.localPosition = Vector3.Lerp(new Vector3(0, 13f, 0), new Vector3(0, 4.5f, 0), timer);
 
                      _clouds.Clouds.localScale = Vector3.Lerp(new Vector3(1.8f, 1.8f, 1f), Vector3.one, timer);
                  }
                  else
                  {
-                     var sky_desscale = Vector2.Lerp(new Vector2(5, 3.75f), new Vector2(9, 6.75f), timer);
-                     Background.localScale = new Vector3(sky_desscale.x, sky_desscale.y, 1);
+                     var skyScale = Vector2.Lerp(new Vector2(5, 3.75f), new Vector2(9, 6.75f), timer);
+                     Background.localScale = new Vector3(skyScale.x, skyScale.y, 1);
                      Background.transform.localPosition = Vector3.Lerp(new Vector3(0, 4.5f, 0), new Vector3(0, 13f, 0), timer);
 
                      _clouds.Clouds.localScale = Vector3.Lerp(Vector3.one, new Vector3(1.8f, 1.8f, 1f), timer);
@@ -88,7 +88,7 @@ using UnityEngine;
                  transform.localPosition = new Vector3(transform.localPosition.x, pos_y,
                      transform.localPosition.z);
                  
-                 transform.localScale = new Vector3(result, result, result);
+                 transform.localScale = new Vector3(scale, scale, scale);
                  Cam.fieldOfView = fov;
 
                  
@@ -137,7 +137,7 @@ using UnityEngine;
          /// </summary>
          public void Deactivate()
          {
-             StartCoroutine(GrowUp(5, 1));
+             StartCoroutine(Resize(5, 1));
              
          }
      }

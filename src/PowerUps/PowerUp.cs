@@ -12,25 +12,25 @@ using UnityEngine;
      {
          private readonly MonoBehaviour _manager;
          private readonly int _index;
-         private bool _activate;
+         private bool _isActive;
          private int _step;
          private readonly PowerUpData _data;
          private PowerUpSave Save;
 
          private readonly Action _onActive;
-         private readonly Action _onDisActive;
+         private readonly Action _onDeactivate;
          
 
          /// <summary>
-         /// index is the profile slot Step writes back to. onActive and onDisActive are invoked
+         /// index is the profile slot Step writes back to. onActive and onDeactivate are invoked
          /// without null checks, so both must be passed.
          /// </summary>
-         public PowerUp(int index, PowerUpData data, PowerUpSave save, MonoBehaviour manager, Action onActive = null, Action onDisActive = null)
+         public PowerUp(int index, PowerUpData data, PowerUpSave save, MonoBehaviour manager, Action onActive = null, Action onDeactivate = null)
          {
              _index = index;
              _data = data;
              _onActive = onActive;
-             _onDisActive = onDisActive;
+             _onDeactivate = onDeactivate;
              _manager = manager;
              Save = save;
          }
@@ -70,9 +70,9 @@ using UnityEngine;
          public void Activate()
          {
              // Activating again while running is ignored, so no second countdown starts.
-             if (_activate) return;
+             if (_isActive) return;
              
-             _activate = true;
+             _isActive = true;
              _onActive();
              
              _manager.StartCoroutine(CountDownToFinish());
@@ -83,7 +83,7 @@ using UnityEngine;
              var isEndPointGenerated = false;
              var timer = 0f;
              // Counts frame time up to ExpirationTime seconds. The loop stops early once Finish
-             // clears _activate.
+             // clears _isActive.
              while (timer <= _data.ExpirationTime)
              {
                  // In the last 2 seconds (e.g. after 8 s of a 10 s power-up), non-magnet power-ups
@@ -93,7 +93,7 @@ using UnityEngine;
                      ChunkGenerator.IsTurnOffNext = true;
                      isEndPointGenerated = true;
                  }
-                 if(!_activate) yield break;
+                 if(!_isActive) yield break;
                  
                  timer += Time.deltaTime;
                  yield return null;
@@ -110,8 +110,8 @@ using UnityEngine;
 
          public void Finish()
          {
-             _activate = false;
-             _onDisActive();
+             _isActive = false;
+             _onDeactivate();
          }
      }
 

@@ -52,11 +52,9 @@ using UnityEngine;
          /// </summary>
          public bool IsSomethingActive()
          {
-             var is_active = Hulk.IsActive 
+             return Hulk.IsActive 
                              || Magnet.IsActive 
                              || AirPlane.IsActive;
-
-             return is_active;
          }
 
          public bool IsHulkActive => Hulk.IsActive;
