@@ -56,8 +56,8 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
         while (true)
         {
             // Background grows from 5 x 4.25 to 9 x 7.25 to fill the wider view.
-            Vector2 b = Vector2.Lerp(new Vector2(5, 4.25f), new Vector2(9, 7.25f), timer);
-            Background.localScale = new Vector3(b.x, b.y, 1);
+            Vector2 backgroundScale = Vector2.Lerp(new Vector2(5, 4.25f), new Vector2(9, 7.25f), timer);
+            Background.localScale = new Vector3(backgroundScale.x, backgroundScale.y, 1);
 
             _clouds.Clouds.localScale = Vector3.Lerp(Vector3.one, new Vector3(1.8f, 1.8f, 1f), timer);
 
@@ -98,8 +98,8 @@ public class AirplanePowerUp : MonoBehaviour, PowerUps.IPowerUpElement
 
         while (true)
         {
-            Vector2 b = Vector2.Lerp(new Vector2(9, 7.25f), new Vector2(5, 4.25f), timer);
-            Background.localScale = new Vector3(b.x, b.y, 1);
+            Vector2 backgroundScale = Vector2.Lerp(new Vector2(9, 7.25f), new Vector2(5, 4.25f), timer);
+            Background.localScale = new Vector3(backgroundScale.x, backgroundScale.y, 1);
 
             Airplane.transform.localScale = Vector3.Lerp(start, new Vector3(0, 1, 1), timer);
 

@@ -11,9 +11,8 @@ public class BirdBehaviour : MonoBehaviour, IMovedObstacle
 
     private void Awake()
     {
-        var random = Random.value;
         // A random spin direction, at 25 degrees per second.
-        _direction = random >= 0.5f ? 1 : -1;
+        _direction = Random.value >= 0.5f ? 1 : -1;
         delta = _direction * 25;
         Setup();
     }

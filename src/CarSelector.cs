@@ -29,10 +29,10 @@ public class CarSelector : MonoBehaviour
     /// </summary>
     private int GetCarIndex()
     {
-        List<int> availableCars = PlayerProfile.Player.Cars;
-        for(int i = 0; i < availableCars.Count; i++)
+        List<int> carStates = PlayerProfile.Player.Cars;
+        for(int i = 0; i < carStates.Count; i++)
         {
-            if(availableCars[i] == 2)
+            if(carStates[i] == (int)SkinState.Selected)
             {
                 return i;
             }

@@ -19,7 +19,7 @@ public class Chunk : MonoBehaviour
     private void GeneratePoints()
     {
         _coins = new System.Collections.Generic.List<Transform>();
-        _obstcales = new System.Collections.Generic.List<Transform>();
+        _obstacles = new System.Collections.Generic.List<Transform>();
         _powerUps = new System.Collections.Generic.List<Transform>();
         _movedObstacles = new System.Collections.Generic.List<Transform>();
         // GridItems needs at least GRID_X * GRID_Z = 30 entries. Each Position.x must be 0–2 and
@@ -44,7 +44,7 @@ public class Chunk : MonoBehaviour
                 case ObjectType.Obstacle:
                     {
                         newObject = new GameObject("[GameplayElelment]Obstacle_Placement");
-                        _obstcales.Add(newObject.transform);
+                        _obstacles.Add(newObject.transform);
                         break;
                     }
                 case ObjectType.PowerUp:
@@ -66,7 +66,7 @@ public class Chunk : MonoBehaviour
 
         // The filler gets the placements only after all of them are created and positioned.
         GetComponent<ChunkFiller>()
-            .Generate(_obstcales.ToArray(), _coins.ToArray(), _powerUps.ToArray(), _movedObstacles.ToArray());
+            .Generate(_obstacles.ToArray(), _coins.ToArray(), _powerUps.ToArray(), _movedObstacles.ToArray());
     }
 
     public GridItem[] GridItems;
@@ -74,7 +74,7 @@ public class Chunk : MonoBehaviour
     private float[] _xPos;
     private float[] _zPos;
     private System.Collections.Generic.List<Transform> _coins;
-    private System.Collections.Generic.List<Transform> _obstcales;
+    private System.Collections.Generic.List<Transform> _obstacles;
     private System.Collections.Generic.List<Transform> _powerUps;
     private System.Collections.Generic.List<Transform> _movedObstacles;
 }

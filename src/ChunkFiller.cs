@@ -167,8 +167,8 @@ public class ChunkFiller : MonoBehaviour
                             random = Random.value > 0.5f ? 0 : 2;
                         }
                     }
-                    GameObject coin = Instantiate(_powerUps[random], _data.PowerUp_Points[i], false);
-                    coin.transform.localPosition = new Vector3(0, 1f, 0);
+                    GameObject powerUp = Instantiate(_powerUps[random], _data.PowerUp_Points[i], false);
+                    powerUp.transform.localPosition = new Vector3(0, 1f, 0);
                    
                 }
         }

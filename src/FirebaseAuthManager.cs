@@ -35,7 +35,7 @@ public class FirebaseAuthManager
         }
     }
     public bool IsSignedIn => _user != null;
-    private const string EMAIL = "@firebase.com";
+    private const string EMAIL_DOMAIN = "@firebase.com";
 
     private static FirebaseAuth _auth;
     private static FirebaseUser _user;
@@ -86,7 +86,7 @@ public class FirebaseAuthManager
     {
         public static Credential GetEmailCredential(string userid)
         {
-            return EmailAuthProvider.GetCredential(userid.ToLower() + EMAIL, userid);
+            return EmailAuthProvider.GetCredential(userid.ToLower() + EMAIL_DOMAIN, userid);
         }
 
         public static void LinkViaGooglePlay(string authCode, Action<FirebaseUser> onComplete = null, Action<string> onError = null)

@@ -57,7 +57,7 @@ using UnityEngine;
              GameObject coin,
              GameObject[] powerUps,
              GameObject[] obstacles,
-             GameObject[] movedObstcles,
+             GameObject[] movedObstacles,
              GameObject[] environment,
              Sprite sky,
              Material road,
@@ -65,7 +65,7 @@ using UnityEngine;
          {
              Coin = coin;
              PowerUps = powerUps;
-             MovedObstacles = movedObstcles;
+             MovedObstacles = movedObstacles;
              Obstacles = obstacles;
              Environment = environment;
              Sky = sky;

@@ -17,10 +17,10 @@ namespace Game
 		public Texture2D Photo;
 		public long Score;
 
-		public Friend(string userName, Texture2D photoUrl, long score)
+		public Friend(string userName, Texture2D photo, long score)
 		{
 			UserName = userName;
-			Photo = photoUrl;
+			Photo = photo;
 			Score = score;
 		}
 	}
@@ -41,7 +41,7 @@ namespace Game
 
 		private MonoBehaviour _behaviour;
 		private int _friendsCount;
-		private int _isDone;
+		private int _doneCount;
 		private int _currentIndex;
 
 		#endregion
@@ -98,7 +98,7 @@ namespace Game
 			yield return new WaitUntil(()=> FriendList != null && _isLeaderBoardFetched);
 
 			var count = 0;
-			_isDone = 0;
+			_doneCount = 0;
 			_friendsCount = FriendList.Count; 
 			Friends = new List<Friend>(_friendsCount);
 			foreach (Dictionary<string, object> friend in FriendList)
@@ -107,9 +107,9 @@ namespace Game
 					GetFriendPhotoAndScore(friend["name"].ToString(), friend["id"].ToString(), count++));
 			}
 
-			// Each photo coroutine increments _isDone once, even for friends without a score, so
+			// Each photo coroutine increments _doneCount once, even for friends without a score, so
 			// this waits for all of them.
-			yield return new WaitUntil(() => _isDone == count);
+			yield return new WaitUntil(() => _doneCount == count);
 
 			// With fewer than five scored friends, five placeholders are added 2500 apart above
 			// the last-added score. For example, a last score of 1000 gives 3500 to 13500.
@@ -141,11 +141,11 @@ namespace Game
 			}
 
 			long score = 0;
-			foreach (Dictionary<string, object> v in LeaderboardManager.Instance.LeaderBoard.Values)
+			foreach (Dictionary<string, object> entry in LeaderboardManager.Instance.LeaderBoard.Values)
 			{
-				if (id == v["FacebookId"].ToString())
+				if (id == entry["FacebookId"].ToString())
 				{
-					long.TryParse(v["HighScore"].ToString(), out score);
+					long.TryParse(entry["HighScore"].ToString(), out score);
 					break;
 				}
 			}
@@ -157,7 +157,7 @@ namespace Game
 				Friends.Add(friend);
 			}
 
-			_isDone++;
+			_doneCount++;
 		}
 	}
 }

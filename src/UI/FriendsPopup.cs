@@ -60,7 +60,7 @@ namespace UI
         private List<object> _friendList;
         
         private bool _isLeaderBoardFetched;
-        private int _friendsCount, _isDone;
+        private int _friendsCount, _doneCount;
         private bool _timeOut, _isFriendsDone;
 
         private static Texture2D _myPic;
@@ -77,7 +77,7 @@ namespace UI
             _friendList = null;
             _isLeaderBoardFetched = false;
             _friendsCount = 0;
-            _isDone = 0;
+            _doneCount = 0;
             _timeOut = false;
             _isFriendsDone = false;
             SwitchToGlobal();
@@ -102,7 +102,7 @@ namespace UI
                 _friendList = null;
                 _isLeaderBoardFetched = false;
                 _friendsCount = 0;
-                _isDone = 0;
+                _doneCount = 0;
                 _timeOut = false;
                 _isFriendsDone = false;
                 SwitchToGlobal();
@@ -346,7 +346,7 @@ namespace UI
 
         /// <summary>
         /// Builds the friends list: the player comes first, then one photo and score request is
-        /// started per friend, and completion is counted in _isDone.
+        /// started per friend, and completion is counted in _doneCount.
         /// </summary>
         private IEnumerator WaitFriends()
         {
@@ -375,10 +375,10 @@ namespace UI
             _friends = new List<Friend>(_friendsCount + 2);
             var friend = new Friend(PlayerProfile.Player.UserName, _myPic, myScore);
             _friends.Add(friend);
-            // count starts at 1 for the player's own entry, so the wait ends when _isDone equals
+            // count starts at 1 for the player's own entry, so the wait ends when _doneCount equals
             // the number of friends plus one.
             var count = 1;
-            _isDone = 1;
+            _doneCount = 1;
             
             foreach (var pair in _friendList)
             {
@@ -389,7 +389,7 @@ namespace UI
             StartCoroutine(TimeoutTimer());
             // When the timer fires first, everything gathered is discarded and the screen shows
             // "no connection".
-            yield return new WaitUntil(() => _isDone == count || _timeOut);
+            yield return new WaitUntil(() => _doneCount == count || _timeOut);
             if (_timeOut)
             {
                 NoConnection.SetActive(true);
@@ -429,15 +429,15 @@ namespace UI
             }
             var friend = new Friend(userName, pic, score);
             _friends.Add(friend);
-            _isDone++;
+            _doneCount++;
         }
 
         private IEnumerator TimeoutTimer()
         {
             yield return new WaitForSeconds(10);
-            // _isDone starts at 1 for the player, so the flag is set while any friend response is
+            // _doneCount starts at 1 for the player, so the flag is set while any friend response is
             // missing.
-            _timeOut = _isDone <= _friendsCount;
+            _timeOut = _doneCount <= _friendsCount;
         }
         
         private void OnFetchLeaderBoard()

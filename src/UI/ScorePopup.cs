@@ -22,10 +22,10 @@ namespace UI
         public Texture2D Photo;
         public long Score;
 
-        public Friend(string userName, Texture2D photoUrl, long score)
+        public Friend(string userName, Texture2D photo, long score)
         {
             UserName = userName;
-            Photo = photoUrl;
+            Photo = photo;
             Score = score;
         }
     }
@@ -44,7 +44,7 @@ namespace UI
         private bool _isLeaderBoardFetched;
         private bool _isLeaderBoardReady;
         private int _friendsCount;
-        private int _isDone;
+        private int _doneCount;
         private bool _timeOut;
         private Texture2D _myPic;
         private Session _session;
@@ -134,7 +134,7 @@ namespace UI
                 _isLeaderBoardFetched
                 && _myPic != null);
             var count = 0;
-            _isDone = 0;
+            _doneCount = 0;
             _timeOut = false;
             _friendsCount = FriendList.Count;
             Friends = new List<Friend>(_friendsCount);
@@ -152,10 +152,10 @@ namespace UI
                 StartCoroutine(GetFriendPhotoAndScore(friend["name"].ToString(), friend["id"].ToString()));
                 count++;
             }
-            // Each GetFriendPhotoAndScore raises _isDone by one. The wait ends when all have
+            // Each GetFriendPhotoAndScore raises _doneCount by one. The wait ends when all have
             // finished or after 10 seconds.
             StartCoroutine(TimeoutTimer());
-            yield return new WaitUntil(() => _isDone == count || _timeOut);
+            yield return new WaitUntil(() => _doneCount == count || _timeOut);
             // The player's own row is added after the friend rows so that the sort ranks it among
             // them.
             Friends.Add(new Friend(PlayerProfile.Player.UserName, _myPic, PlayerProfile.Player.HighScore));
@@ -193,7 +193,7 @@ namespace UI
             yield return new WaitForSeconds(10);
             // The timeout is set only if some friends are still unfinished when the 10 seconds
             // pass.
-            _timeOut = _isDone < _friendsCount;
+            _timeOut = _doneCount < _friendsCount;
         }
 
         IEnumerator GetFriendPhotoAndScore(string userName, string id)
@@ -221,7 +221,7 @@ namespace UI
             var friend = new Friend(userName, photo, score);
             // Rows are added in completion order, and the later sort fixes the order.
             Friends.Add(friend);
-            _isDone++;
+            _doneCount++;
         }
 
         public void ConnectFacebook()

@@ -29,7 +29,7 @@ namespace BraroRix.Ads
         }
 
 
-        public string InsterstitialId
+        public string InterstitialId
         {
             get
             {
@@ -52,16 +52,16 @@ namespace BraroRix.Ads
         /// </summary>
         public override void ParseData(System.Object data)
         {
-            AdmobAdsData data1 = (AdmobAdsData)data;
+            AdmobAdsData adsData = (AdmobAdsData)data;
 
-            AppIdAndroid = data1.AppId_Android;
-            AppIdIos = data1.AppId_IOS;
+            AppIdAndroid = adsData.AppId_Android;
+            AppIdIos = adsData.AppId_IOS;
 
-            InterstitialAndroid = data1.InterstitialAdsIds_Android;
-            InterstitialIos = data1.InterstitialAdsIds_IOS;
+            InterstitialAndroid = adsData.InterstitialAdsIds_Android;
+            InterstitialIos = adsData.InterstitialAdsIds_IOS;
 
-            RewardAndroid = data1.RewardAdsIds_Android;
-            RewardIos = data1.RewardAdsIds_IOS;
+            RewardAndroid = adsData.RewardAdsIds_Android;
+            RewardIos = adsData.RewardAdsIds_IOS;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace BraroRix.Ads
 
         public void ShowInterstitialAd()
         {
-            Show(UnityAds.InterstitialAdsIds, AdmobAds.InsterstitialId, false);
+            Show(UnityAds.InterstitialAdsIds, AdmobAds.InterstitialId, false);
         }
 
         public void ShowRewardAd(ShowingPlace place)

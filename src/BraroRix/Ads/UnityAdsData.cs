@@ -14,10 +14,10 @@ namespace BraroRix.Ads
         public string[] RewardAdsIds;
 
 
-        public UnityAdsData(string appid_a, string appid_ios, string interstitialAdsIds, string[] rewardAdsIds)
+        public UnityAdsData(string appIdAndroid, string appIdIos, string interstitialAdsIds, string[] rewardAdsIds)
         {
-            AppId_IOS = appid_ios;
-            AppId_Android = appid_a;
+            AppId_IOS = appIdIos;
+            AppId_Android = appIdAndroid;
 
             InterstitialAdsIds = interstitialAdsIds;
 
