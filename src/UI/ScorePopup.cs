@@ -208,7 +208,7 @@ namespace UI
 
             // A friend missing from the leaderboard scores 0. TryParse also leaves 0 when
             // HighScore is not numeric.
-            var score = (long)0;
+            long score = 0;
             foreach (Dictionary<string, object> val in LeaderboardManager.Instance.LeaderBoard.Values)
             {
                 if (id == val["FacebookId"].ToString())

@@ -65,8 +65,7 @@ namespace Utilities.Currency
             // The top fade reaches full opacity after 50 units of scroll, for example y = 25 gives
             // 0.5.
             float alpha = Mathf.Lerp(0, 1, Mathf.Clamp01(Content.anchoredPosition.y / 50));
-            Color color = new Color(1, 1, 1, alpha);
-            TopAlpha.color = color;
+            TopAlpha.color = new Color(1, 1, 1, alpha);
 
             // The bottom fade fades out over 210 units, for example y = 105 gives 0.5 alpha.
             float bottomAlpha = Mathf.Lerp(1, 0, Mathf.Clamp01(Content.anchoredPosition.y / 210));
@@ -180,8 +179,8 @@ namespace Utilities.Currency
                 case Product.coin5:
                     count = 10000;
                     
-                    var type1 = AchievementManager.Instance.GetNeededType(ValueType.Sponsor);
-                    if (type1 != null)
+                    var type = AchievementManager.Instance.GetNeededType(ValueType.Sponsor);
+                    if (type != null)
                     {
                         AchievementManager.Instance.OnAchievementAction(ValueType.Sponsor, 1);
                     }

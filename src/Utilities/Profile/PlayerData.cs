@@ -44,17 +44,17 @@ namespace Utilities.Profile
             {
                 new PowerUpSave()
                 {
-                    Id = 1,
+                    Id = (int)PowerUpId.Hulk,
                     Step = 0
                 },
                 new PowerUpSave()
                 {
-                    Id = 2,
+                    Id = (int)PowerUpId.Magnet,
                     Step = 0
                 },
                 new PowerUpSave()
                 {
-                    Id = 3,
+                    Id = (int)PowerUpId.Airplane,
                     Step = 0
                 }
             };
@@ -86,17 +86,17 @@ namespace Utilities.Profile
                 {
                     new PowerUpSave()
                     {
-                        Id = 1,
+                        Id = (int)PowerUpId.Hulk,
                         Step = 0
                     },
                     new PowerUpSave()
                     {
-                        Id = 2,
+                        Id = (int)PowerUpId.Magnet,
                         Step = 0
                     },
                     new PowerUpSave()
                     {
-                        Id = 3,
+                        Id = (int)PowerUpId.Airplane,
                         Step = 0
                     }
                 };

@@ -46,9 +46,9 @@ namespace Utilities.Profile
             Save(PlayerFields.Achievements, true);
         }
 
-        public static void UpdateHighScore(long amount)
+        public static void UpdateHighScore(long highScore)
         {
-            Player.HighScore = amount;
+            Player.HighScore = highScore;
             Save(PlayerFields.LeaderBoard, true);
         }
 
@@ -129,7 +129,7 @@ namespace Utilities.Profile
         {
             for (int i = 0; i < Player.Cars.Count; i++)
             {
-                if (Player.Cars[i] == 2)
+                if (Player.Cars[i] == (int)SkinState.Selected)
                 {
                     return i;
                 }

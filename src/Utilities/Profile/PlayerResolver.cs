@@ -23,7 +23,7 @@ namespace Utilities.Profile
         public static bool IsDone = false;
 
         private static PlayerData _localPlayerData;
-        private static PlayerData _downlodedPlayerData;
+        private static PlayerData _downloadedPlayerData;
 
         public static string CustomUsername;
         
@@ -152,13 +152,13 @@ namespace Utilities.Profile
                     _localPlayerData = JsonUtility.FromJson<PlayerData>(PlayerPrefs.GetString("PlayerData"));
                     // Only the downloaded copy is passed through Resolve before its counts are
                     // shown; the local copy is shown as loaded.
-                    _downlodedPlayerData = JsonUtility.FromJson<PlayerData>(_downloadedPlayerDataSnapshot?.GetRawJsonValue());
-                    _downlodedPlayerData.Resolve();
+                    _downloadedPlayerData = JsonUtility.FromJson<PlayerData>(_downloadedPlayerDataSnapshot?.GetRawJsonValue());
+                    _downloadedPlayerData.Resolve();
                     int localCarCount = GetCarsCount(_localPlayerData);
-                    int onlineCarCount = GetCarsCount(_downlodedPlayerData);
-                    DecisionTexts localtexts = new DecisionTexts(_localPlayerData.LastSaveTime, localCarCount.ToString(), _localPlayerData.Coins.ToString());
-                    DecisionTexts downlodedTexts = new DecisionTexts(_downlodedPlayerData.LastSaveTime, onlineCarCount.ToString(), _downlodedPlayerData.Coins.ToString());
-                    UnityEngine.Object.FindObjectOfType<SetupGame>().ShowPopUp(localtexts, downlodedTexts);
+                    int onlineCarCount = GetCarsCount(_downloadedPlayerData);
+                    DecisionTexts localTexts = new DecisionTexts(_localPlayerData.LastSaveTime, localCarCount.ToString(), _localPlayerData.Coins.ToString());
+                    DecisionTexts downloadedTexts = new DecisionTexts(_downloadedPlayerData.LastSaveTime, onlineCarCount.ToString(), _downloadedPlayerData.Coins.ToString());
+                    UnityEngine.Object.FindObjectOfType<SetupGame>().ShowPopUp(localTexts, downloadedTexts);
                     // IsFirstGame is a nullable bool, and null means the popup has not been
                     // answered, so the coroutine waits here until the player picks.
                     yield return new WaitUntil(() => DecisionPopup.IsFirstGame != null);
@@ -177,7 +177,7 @@ namespace Utilities.Profile
                         // Taking the cloud copy clears the "StoreSetup" key together with
                         // switching profiles.
                         PlayerPrefs.DeleteKey("StoreSetup");
-                        PlayerProfile.Player = _downlodedPlayerData;
+                        PlayerProfile.Player = _downloadedPlayerData;
                         PlayerPrefs.SetString("PlayerData", JsonUtility.ToJson(PlayerProfile.Player));
                         PlayerPrefs.Save();
                     }
@@ -212,7 +212,7 @@ namespace Utilities.Profile
             int count = 0;
             for (int i = 0; i < data.Cars.Count; i++)
             {
-                if (data.Cars[i] != 0)
+                if (data.Cars[i] != (int)SkinState.Closed)
                 {
                     count++;
                 }
@@ -225,14 +225,14 @@ namespace Utilities.Profile
         /// cloud data" rather than an error that stops startup, and the session goes offline so that
         /// the cloud copy it could not read is not overwritten.
         /// </summary>
-        private static void OnLastSaveDownloaded(System.Threading.Tasks.Task<DataSnapshot> obj)
+        private static void OnLastSaveDownloaded(System.Threading.Tasks.Task<DataSnapshot> task)
         {
-            if (obj.IsFaulted || obj.IsCanceled)
+            if (task.IsFaulted || task.IsCanceled)
             {
-                Debug.LogError("Database Error: " + obj.Exception);
+                Debug.LogError("Database Error: " + task.Exception);
                 GameManager.OfflineMode = true;
             }
-            _downloadedPlayerDataSnapshot = obj.IsFaulted || obj.IsCanceled ? null : obj.Result;
+            _downloadedPlayerDataSnapshot = task.IsFaulted || task.IsCanceled ? null : task.Result;
             _downloaded = true;
             Debug.Log("Downloaded...");
         }
