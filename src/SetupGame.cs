@@ -155,9 +155,9 @@ public class SetupGame : MonoBehaviour
         _facebookAuth = true;
     }
 
-    public void ShowPopUp(DecisionTexts t1, DecisionTexts t2)
+    public void ShowPopUp(DecisionTexts localTexts, DecisionTexts cloudTexts)
     {
-        Popup.Show(t1, t2);
+        Popup.Show(localTexts, cloudTexts);
     }
 
     private void OnZenvetorInitialized()

@@ -17,9 +17,7 @@ namespace UI
         /// </summary>
         public void SetupData(DecisionTexts texts)
         {
-            var time = texts.Time;
-            time = time.Replace("/", ".");
-            Time.text = time;
+            Time.text = texts.Time.Replace("/", ".");
             CarsTotal.text = Services.GameSettings.CarAmount.ToString();
             CarsInCollection.text = texts.CarsInCollection;
             Coins.text = texts.Coins;

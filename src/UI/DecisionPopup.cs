@@ -30,12 +30,12 @@ namespace UI
         
         public static bool? IsFirstGame;
 
-        public void Show(DecisionTexts t1, DecisionTexts t2)
+        public void Show(DecisionTexts first, DecisionTexts second)
         {
             AttentionWindow.SetActive(true);
             Loading.SetActive(false);
-            Data1.SetupData(t1);
-            Data2.SetupData(t2);
+            Data1.SetupData(first);
+            Data2.SetupData(second);
             // Listeners are added on every Show call and never removed, so showing the popup twice
             // runs each click handler twice.
             FirstGame.onClick.AddListener(() =>

@@ -45,14 +45,14 @@ namespace UI
         /// </summary>
         private string ConvertText(string input)
         {
-            var res = long.Parse(input);
-            if (res/1000000f >= 1)
+            var score = long.Parse(input);
+            if (score/1000000f >= 1)
             {
-                return (res / 1000000f).ToString("F1") + "M";
+                return (score / 1000000f).ToString("F1") + "M";
             }
-            else if (res/1000f >= 1)
+            else if (score/1000f >= 1)
             {
-                return (res / 1000f).ToString("F1") + "K";
+                return (score / 1000f).ToString("F1") + "K";
             }
             return input;
         }

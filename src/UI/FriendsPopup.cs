@@ -380,9 +380,9 @@ namespace UI
             var count = 1;
             _doneCount = 1;
             
-            foreach (var pair in _friendList)
+            foreach (var friendEntry in _friendList)
             {
-                var dict = (Dictionary<string, object>)pair;
+                var dict = (Dictionary<string, object>)friendEntry;
                 StartCoroutine(GetFriendPhotoAndScore(dict["name"].ToString(), dict["id"].ToString()));
                 count++;    
             }
@@ -418,9 +418,9 @@ namespace UI
                 pic = string.IsNullOrEmpty(webRequest.error) ? DownloadHandlerTexture.GetContent(webRequest) : DefaultImage;
             }
             long score = 0;
-            foreach (var pair in LeaderboardManager.Instance.LeaderBoard.Values)
+            foreach (var entry in LeaderboardManager.Instance.LeaderBoard.Values)
             {
-                var dict = (Dictionary<string, object>) pair;
+                var dict = (Dictionary<string, object>) entry;
                 if (id == dict["FacebookId"].ToString())
                 {
                     long.TryParse(dict["HighScore"].ToString(), out score);

@@ -78,10 +78,10 @@ namespace Services.Player
 
         private void OnTokenReceivedEvent()
         {
-            StartCoroutine(WaitAndParceToken());
+            StartCoroutine(WaitAndSaveToken());
         }
 
-        private IEnumerator WaitAndParceToken()
+        private IEnumerator WaitAndSaveToken()
         {
             // Waits for SetupGame before reading the player's id, then stores the push token under
             // that user.
@@ -106,11 +106,11 @@ namespace Services.Player
 		private void InitPlayService()
 		{
 			// This queries GoogleApiAvailability through JNI, which only works on Android.
-			var googleAPIInstance = new AndroidJavaClass("com.google.android.gms.common.GoogleApiAvailability");
-			var playerCurrentInstance = googleAPIInstance.CallStatic<AndroidJavaObject>("getInstance");
+			var googleApiAvailabilityClass = new AndroidJavaClass("com.google.android.gms.common.GoogleApiAvailability");
+			var googleApiAvailability = googleApiAvailabilityClass.CallStatic<AndroidJavaObject>("getInstance");
 			var androidClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			var androidActivity = androidClass.GetStatic<AndroidJavaObject>("currentActivity");
-			_playServiceStatus = (PlayService)playerCurrentInstance.Call<int>("isGooglePlayServicesAvailable", androidActivity);
+			_playServiceStatus = (PlayService)googleApiAvailability.Call<int>("isGooglePlayServicesAvailable", androidActivity);
 			Debug.Log("Play Service Status-----> " + _playServiceStatus);
 		}
 
