@@ -25,7 +25,7 @@ public class Opponent : MonoBehaviour
     private bool _startMove;
     private long _score;
 
-    private bool _use;
+    private bool _isTracking;
 
     /// <summary>
     /// Requires a Session in the scene; Update reads its CurrentScore every frame.
@@ -39,7 +39,7 @@ public class Opponent : MonoBehaviour
     /// <param name="score"></param>
     public void UpdateOpponent(Texture2D texture2D, string score)
     {
-        _use = true;
+        _isTracking = true;
         // Throws if the score text is not a whole number; nothing runs in Update until this
         // succeeds.
         _score = long.Parse(score);
@@ -57,7 +57,7 @@ public class Opponent : MonoBehaviour
 
     private void Update()
     {
-        if (!_use)
+        if (!_isTracking)
             return;
 
         // Positive while the player trails the rival.
@@ -86,7 +86,7 @@ public class Opponent : MonoBehaviour
             {
                 _startMove = false;
                 // Done with this rival: the next UpdateOpponent starts the checks again.
-                _use = false;
+                _isTracking = false;
 
                 OnFinishOpponent?.Invoke(null, null);
             }

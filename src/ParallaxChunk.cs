@@ -30,8 +30,8 @@ public class ParallaxChunk : MonoBehaviour
     {
         foreach (var point in EnvironmentPoints)
         {
-            var environemnt = Instantiate(_environmentObjects[Random.Range(0, _environmentObjects.Length)], point);
-            environemnt.transform.localPosition = Vector3.zero;
+            var environment = Instantiate(_environmentObjects[Random.Range(0, _environmentObjects.Length)], point);
+            environment.transform.localPosition = Vector3.zero;
 
             yield return null;
         }
