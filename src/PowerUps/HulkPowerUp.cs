@@ -59,17 +59,17 @@ using UnityEngine;
                  // Shrinking runs each value from the grown set back to the normal set.
                  if (startScale > targetScale)
                  {
-                     var skyScale = Vector2.Lerp(new Vector2(9, 6.75f), new Vector2(5, 3.75f), timer);
+                     var backgroundScale = Vector2.Lerp(new Vector2(9, 6.75f), new Vector2(5, 3.75f), timer);
              
-                     Background.localScale = new Vector3(skyScale.x, skyScale.y, 1);
+                     Background.localScale = new Vector3(backgroundScale.x, backgroundScale.y, 1);
                      Background.transform.localPosition = Vector3.Lerp(new Vector3(0, 13f, 0), new Vector3(0, 4.5f, 0), timer);
 
                      _clouds.Clouds.localScale = Vector3.Lerp(new Vector3(1.8f, 1.8f, 1f), Vector3.one, timer);
                  }
                  else
                  {
-                     var skyScale = Vector2.Lerp(new Vector2(5, 3.75f), new Vector2(9, 6.75f), timer);
-                     Background.localScale = new Vector3(skyScale.x, skyScale.y, 1);
+                     var backgroundScale = Vector2.Lerp(new Vector2(5, 3.75f), new Vector2(9, 6.75f), timer);
+                     Background.localScale = new Vector3(backgroundScale.x, backgroundScale.y, 1);
                      Background.transform.localPosition = Vector3.Lerp(new Vector3(0, 4.5f, 0), new Vector3(0, 13f, 0), timer);
 
                      _clouds.Clouds.localScale = Vector3.Lerp(Vector3.one, new Vector3(1.8f, 1.8f, 1f), timer);
